@@ -618,6 +618,12 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties {
             }
         }
         
+        public static string Service_Locator_Null {
+            get {
+                return ResourceManager.GetString("Service_Locator_Null", resourceCulture);
+            }
+        }
+        
         public static string SettingsDialog_Cancel {
             get {
                 return ResourceManager.GetString("SettingsDialog_Cancel", resourceCulture);

@@ -1,0 +1,348 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.DragDrop.DragDropManager): written from ListBoxDragDropBehavior.cs, on top of WPF's own drag and drop.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace Telerik.Windows.DragDrop
+{
+    /// <summary>
+    /// Drag and drop through WPF's DragDrop. Pressing the left button on an element marked with
+    /// <c>AllowDrag</c> (or <c>AllowCapturedDrag</c>, which also works while another element holds
+    /// the mouse capture) and moving past the system drag distance raises DragInitialize from that
+    /// element; when a handler sets its Data, the drag runs with a DragVisual beside the cursor.
+    /// DragEnter, DragOver, DragLeave, Drop and GiveFeedback are WPF's events, handed to the
+    /// handlers with Telerik-style arguments (drop targets need AllowDrop).
+    /// </summary>
+    public static class DragDropManager
+    {
+        public static readonly RoutedEvent DragInitializeEvent = EventManager.RegisterRoutedEvent(
+            "DragInitialize", RoutingStrategy.Bubble, typeof(DragInitializeEventHandler), typeof(DragDropManager));
+
+        public static readonly DependencyProperty AllowDragProperty = DependencyProperty.RegisterAttached(
+            "AllowDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDragChanged));
+
+        public static readonly DependencyProperty AllowCapturedDragProperty = DependencyProperty.RegisterAttached(
+            "AllowCapturedDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDragChanged));
+
+        /// <summary>The Telerik-style handlers added to each element, with the WPF handlers that call them.</summary>
+        private static readonly ConditionalWeakTable<DependencyObject, List<KeyValuePair<Delegate, Delegate>>> Wrappers =
+            new ConditionalWeakTable<DependencyObject, List<KeyValuePair<Delegate, Delegate>>>();
+
+        /// <summary>The element the left button went down on, and where, until a drag starts or the button is released.</summary>
+        private static UIElement _pressedElement;
+        private static Point _pressedPoint;
+
+        public static bool GetAllowDrag(DependencyObject obj)
+        {
+            return (bool)obj.GetValue(AllowDragProperty);
+        }
+
+        public static void SetAllowDrag(DependencyObject obj, bool value)
+        {
+            obj.SetValue(AllowDragProperty, value);
+        }
+
+        public static bool GetAllowCapturedDrag(DependencyObject obj)
+        {
+            return (bool)obj.GetValue(AllowCapturedDragProperty);
+        }
+
+        public static void SetAllowCapturedDrag(DependencyObject obj, bool value)
+        {
+            obj.SetValue(AllowCapturedDragProperty, value);
+        }
+
+        public static void AddDragInitializeHandler(DependencyObject target, DragInitializeEventHandler handler)
+        {
+            AsElement(target).AddHandler(DragInitializeEvent, handler);
+        }
+
+        public static void RemoveDragInitializeHandler(DependencyObject target, DragInitializeEventHandler handler)
+        {
+            AsElement(target).RemoveHandler(DragInitializeEvent, handler);
+        }
+
+        public static void AddGiveFeedbackHandler(DependencyObject target, GiveFeedbackEventHandler handler)
+        {
+            System.Windows.GiveFeedbackEventHandler wpfHandler = (sender, e) =>
+            {
+                var args = new GiveFeedbackEventArgs(e);
+                handler(sender, args);
+                e.Handled = args.Handled;
+            };
+            AddWrapper(target, handler, wpfHandler);
+            System.Windows.DragDrop.AddGiveFeedbackHandler(target, wpfHandler);
+        }
+
+        public static void RemoveGiveFeedbackHandler(DependencyObject target, GiveFeedbackEventHandler handler)
+        {
+            var wpfHandler = (System.Windows.GiveFeedbackEventHandler)RemoveWrapper(target, handler);
+            if (wpfHandler != null)
+            {
+                System.Windows.DragDrop.RemoveGiveFeedbackHandler(target, wpfHandler);
+            }
+        }
+
+        public static void AddDropHandler(DependencyObject target, DragEventHandler handler)
+        {
+            System.Windows.DragDrop.AddDropHandler(target, Wrap(target, handler));
+        }
+
+        public static void RemoveDropHandler(DependencyObject target, DragEventHandler handler)
+        {
+            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
+            if (wpfHandler != null)
+            {
+                System.Windows.DragDrop.RemoveDropHandler(target, wpfHandler);
+            }
+        }
+
+        public static void AddDragEnterHandler(DependencyObject target, DragEventHandler handler)
+        {
+            System.Windows.DragDrop.AddDragEnterHandler(target, Wrap(target, handler));
+        }
+
+        public static void RemoveDragEnterHandler(DependencyObject target, DragEventHandler handler)
+        {
+            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
+            if (wpfHandler != null)
+            {
+                System.Windows.DragDrop.RemoveDragEnterHandler(target, wpfHandler);
+            }
+        }
+
+        public static void AddDragLeaveHandler(DependencyObject target, DragEventHandler handler)
+        {
+            System.Windows.DragDrop.AddDragLeaveHandler(target, Wrap(target, handler));
+        }
+
+        public static void RemoveDragLeaveHandler(DependencyObject target, DragEventHandler handler)
+        {
+            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
+            if (wpfHandler != null)
+            {
+                System.Windows.DragDrop.RemoveDragLeaveHandler(target, wpfHandler);
+            }
+        }
+
+        public static void AddDragOverHandler(DependencyObject target, DragEventHandler handler)
+        {
+            System.Windows.DragDrop.AddDragOverHandler(target, Wrap(target, handler));
+        }
+
+        public static void RemoveDragOverHandler(DependencyObject target, DragEventHandler handler)
+        {
+            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
+            if (wpfHandler != null)
+            {
+                System.Windows.DragDrop.RemoveDragOverHandler(target, wpfHandler);
+            }
+        }
+
+        private static UIElement AsElement(DependencyObject target)
+        {
+            UIElement element = target as UIElement;
+            if (element == null)
+            {
+                throw new ArgumentException("Drag and drop handlers can only be added to a UIElement.", "target");
+            }
+
+            return element;
+        }
+
+        /// <summary>A WPF drag handler that calls the Telerik-style one and hands back its Effects.</summary>
+        private static System.Windows.DragEventHandler Wrap(DependencyObject target, DragEventHandler handler)
+        {
+            System.Windows.DragEventHandler wpfHandler = (sender, e) =>
+            {
+                var args = new DragEventArgs(e);
+                handler(sender, args);
+                e.Effects = args.Effects;
+                e.Handled = args.Handled;
+            };
+            AddWrapper(target, handler, wpfHandler);
+            return wpfHandler;
+        }
+
+        private static void AddWrapper(DependencyObject target, Delegate handler, Delegate wpfHandler)
+        {
+            AsElement(target);
+            Wrappers.GetOrCreateValue(target).Add(new KeyValuePair<Delegate, Delegate>(handler, wpfHandler));
+        }
+
+        /// <summary>Forgets the latest wrapper of the handler and returns it, or null when there is none.</summary>
+        private static Delegate RemoveWrapper(DependencyObject target, Delegate handler)
+        {
+            List<KeyValuePair<Delegate, Delegate>> list;
+            if (!Wrappers.TryGetValue(target, out list))
+            {
+                return null;
+            }
+
+            int index = list.FindLastIndex(p => p.Key.Equals(handler));
+            if (index < 0)
+            {
+                return null;
+            }
+
+            Delegate wpfHandler = list[index].Value;
+            list.RemoveAt(index);
+            return wpfHandler;
+        }
+
+        private static void OnAllowDragChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            UIElement element = d as UIElement;
+            if (element == null)
+            {
+                return;
+            }
+
+            element.PreviewMouseLeftButtonDown -= OnPreviewMouseLeftButtonDown;
+            element.PreviewMouseMove -= OnPreviewMouseMove;
+            element.PreviewMouseLeftButtonUp -= OnPreviewMouseLeftButtonUp;
+            if (GetAllowDrag(element) || GetAllowCapturedDrag(element))
+            {
+                element.PreviewMouseLeftButtonDown += OnPreviewMouseLeftButtonDown;
+                element.PreviewMouseMove += OnPreviewMouseMove;
+                element.PreviewMouseLeftButtonUp += OnPreviewMouseLeftButtonUp;
+            }
+        }
+
+        private static void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // The event tunnels from the root, so the innermost draggable element is recorded last.
+            _pressedElement = (UIElement)sender;
+            _pressedPoint = e.GetPosition(_pressedElement);
+        }
+
+        private static void OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            _pressedElement = null;
+        }
+
+        private static void OnPreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            UIElement element = (UIElement)sender;
+            if (element != _pressedElement)
+            {
+                return;
+            }
+
+            if (e.LeftButton != MouseButtonState.Pressed)
+            {
+                _pressedElement = null;
+                return;
+            }
+
+            Point position = e.GetPosition(element);
+            if (Math.Abs(position.X - _pressedPoint.X) < SystemParameters.MinimumHorizontalDragDistance
+                && Math.Abs(position.Y - _pressedPoint.Y) < SystemParameters.MinimumVerticalDragDistance)
+            {
+                return;
+            }
+
+            _pressedElement = null;
+            DependencyObject captured = Mouse.Captured as DependencyObject;
+            if (captured != null && !GetAllowCapturedDrag(element) && !IsSelfOrDescendant(captured, element))
+            {
+                return;
+            }
+
+            StartDrag(element, _pressedPoint);
+        }
+
+        private static bool IsSelfOrDescendant(DependencyObject candidate, DependencyObject ancestor)
+        {
+            Visual visual = candidate as Visual;
+            return candidate == ancestor || (visual != null && visual.IsDescendantOf(ancestor));
+        }
+
+        private static void StartDrag(UIElement source, Point startPoint)
+        {
+            var args = new DragInitializeEventArgs(DragInitializeEvent, source) { RelativeStartPoint = startPoint };
+            source.RaiseEvent(args);
+            if (args.Data == null || args.AllowedEffects == DragDropEffects.None)
+            {
+                return;
+            }
+
+            DragPayload payload = args.Data as DragPayload;
+            DataObject data = payload != null ? payload.DataObject : new DataObject(args.Data);
+            Popup visualPopup = CreateVisualPopup(args.DragVisual);
+            Vector visualOffset = args.DragVisualOffset - startPoint;
+            System.Windows.GiveFeedbackEventHandler moveVisual = (sender, e) => MoveVisual(visualPopup, source, visualOffset);
+
+            if (Mouse.Captured != null)
+            {
+                Mouse.Capture(null);
+            }
+
+            System.Windows.DragDrop.AddGiveFeedbackHandler(source, moveVisual);
+            try
+            {
+                MoveVisual(visualPopup, source, visualOffset);
+                System.Windows.DragDrop.DoDragDrop(source, data, args.AllowedEffects);
+            }
+            finally
+            {
+                System.Windows.DragDrop.RemoveGiveFeedbackHandler(source, moveVisual);
+                if (visualPopup != null)
+                {
+                    visualPopup.IsOpen = false;
+                    visualPopup.Child = null;
+                }
+            }
+        }
+
+        private static Popup CreateVisualPopup(object dragVisual)
+        {
+            if (dragVisual == null)
+            {
+                return null;
+            }
+
+            UIElement child = dragVisual as UIElement ?? new ContentPresenter { Content = dragVisual };
+            return new Popup
+            {
+                Child = child,
+                AllowsTransparency = true,
+                IsHitTestVisible = false,
+                Placement = PlacementMode.Absolute,
+                IsOpen = true
+            };
+        }
+
+        /// <summary>Puts the drag visual at the cursor plus the offset (the cursor is read from the system: WPF's mouse position is frozen while dragging).</summary>
+        private static void MoveVisual(Popup popup, UIElement source, Vector offset)
+        {
+            PresentationSource presentation = PresentationSource.FromVisual(source);
+            NativePoint cursor;
+            if (popup == null || presentation == null || presentation.CompositionTarget == null || !GetCursorPos(out cursor))
+            {
+                return;
+            }
+
+            Point position = presentation.CompositionTarget.TransformFromDevice.Transform(new Point(cursor.X, cursor.Y)) + offset;
+            popup.HorizontalOffset = position.X;
+            popup.VerticalOffset = position.Y;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct NativePoint
+        {
+            public int X;
+            public int Y;
+        }
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool GetCursorPos(out NativePoint point);
+    }
+}
