@@ -1,4 +1,5 @@
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
 using System;
 using System.Windows.Data;
 using System.Windows.Markup;

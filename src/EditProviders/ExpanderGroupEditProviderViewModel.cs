@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 using Microsoft.Practices.Prism.Mvvm;
 

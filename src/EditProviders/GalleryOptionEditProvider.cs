@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 using Microsoft.Practices.Prism.Regions;

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.GalleryImages;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Navigation;
 using Pelrenor.PersonalISOGEN.ProjectManagerNet.Configuration;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.Regions;

@@ -1,5 +1,4 @@
 using System.Windows;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 using Pelrenor.PersonalISOGEN.ProjectManagerNet.Configuration;

@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Interaction;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ProjectManagerNet.Configuration;
 using Microsoft.Practices.Prism.Mvvm;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Navigation;
 using Pelrenor.PersonalISOGEN.ProjectManagerNet.Configuration;
 using Microsoft.Practices.Prism.Mvvm;
 

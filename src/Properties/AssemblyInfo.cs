@@ -21,3 +21,6 @@ using System.Windows;
 
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
+
+// The SDK's InternalsVisibleTo items need GenerateAssemblyInfo, which this project turns off.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ISOGENControlPanel.Tests")]

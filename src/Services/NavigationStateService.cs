@@ -9,7 +9,6 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Controls;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Events;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Resources;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Views;

@@ -11,6 +11,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
 	using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 
 	using Microsoft.Practices.Prism.Logging;
+	using Category = Microsoft.Practices.Prism.Logging.Category;
 	using Microsoft.Practices.ServiceLocation;
 
 	/// <summary>

@@ -195,7 +195,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
 
             // On this path, setup and extraction exceptions reach the caller. Only failures of the
             // engine call are turned into a result.
-            SetupTempFoldersForRun(_currentStyleService.Current.ProjectManagerStyle, runRoot, stylePaths);
+            SetupTempFoldersForRun(workingStyle, runRoot, stylePaths);
             string pathToLoad = ExtractSample(sampleName, runRoot);
 
             SampleRunResults results;

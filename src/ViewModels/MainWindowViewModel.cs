@@ -53,6 +53,14 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             get { return _fileLocator.HelpFile; }
         }
 
+        /// <summary>
+        /// Used by MainWindow.xaml, which creates the view model itself.
+        /// </summary>
+        public MainWindowViewModel()
+            : this(ServiceLocator.Current.GetInstance<GlobalCommands>(), ServiceLocator.Current.GetInstance<FileLocatorService>())
+        {
+        }
+
         [ImportingConstructor]
         public MainWindowViewModel(
             GlobalCommands globalCommands,

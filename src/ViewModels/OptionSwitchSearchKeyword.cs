@@ -178,11 +178,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                             if (Positions[idx])
                             {
                                 int position = idx + 1;
-                                // A checked position matches when it lies from the option's start
-                                // position up to start plus length, inclusive; for start 3 and
-                                // length 2, positions 3, 4 and 5 match.
+                                // A checked position matches when it lies within the option's
+                                // positions; for start 3 and length 2, positions 3 and 4 match.
                                 anyMatch |= position >= styleProperty.Descriptor.ISOGENOptionSwitchPosition &&
-                                            ((position - styleProperty.Descriptor.ISOGENOptionSwitchPosition) <=
+                                            ((position - styleProperty.Descriptor.ISOGENOptionSwitchPosition) <
                                              styleProperty.Descriptor.ISOGENOptionSwitchLength);
                                 noChecks = false;
                             }

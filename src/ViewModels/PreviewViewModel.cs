@@ -89,8 +89,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             // the previous style's properties stay attached, and a new handler is added each time.
             if (e.PropertyName == PropertySupport.ExtractPropertyName(() => _currentStyleService.Current))
             {
-                //   if template format changes, change TemplateFormat, color table           
-                this._outputFmtProp = _currentStyleService.Current.GetStyleProperty("DrawingFrame.TemplateFormat");
+                //   the new style's output format decides the color table
+                this._outputFmtProp = _currentStyleService.Current.GetStyleProperty("Drawing.Controls.OutputFormat");
                 this._outputFmtProp.PropertyChanged += (_outputFmtProp_PropertyChanged);
                 this.OnPropertyChanged(() => ColourTable);
 
@@ -143,7 +143,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                     // the default layer never draws in the background colour. With no known colour
                     // table the background falls back to white.
                     int defaultColour = ((dynamic)this._currentStyleService.Current).Drawing.Layers.DefaultColour;
-                    Color c = this.ColourTable[defaultColour];
+                    Color c; // the tables are partial: an unlisted colour number counts as not black
+                    this.ColourTable.TryGetValue(defaultColour, out c);
                     if (Color.AreClose(c,Colors.Black))
                         BackgroundColour = Colors.White;
                     else

@@ -24,6 +24,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             // saves nothing.
             Properties.Settings.Default.DrawingUnits = this.DrawingUnits;
             Properties.Settings.Default.Save();
+            Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<SharedComponents.IUnitsService>().DisplayUnits = this.DrawingUnits;
         }
 
         public SettingsViewModel()

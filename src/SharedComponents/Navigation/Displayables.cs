@@ -74,7 +74,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
 
         public string PMObject
         {
-            get { return ((AText)DisplayableItem).Path; }
+            get { return DisplayableItem == null ? "" : ((AText)DisplayableItem).Path; }
         }
 
         /// <summary>The pane holding the A-text.</summary>
@@ -84,7 +84,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
         {
             int number = HierarchyXml.Number(element, HierarchyXml.Id);
             string displayName = HierarchyXml.Text(element, HierarchyXml.DisplayName);
-            return new AlternativeText(number, displayName, model.GetAText(number), parent);
+            AText text = model.GetAText(number);
+            if (displayName.Length == 0)
+                displayName = text == null ? number.ToString(CultureInfo.InvariantCulture) : text.DisplayName;
+            return new AlternativeText(number, displayName, text, parent);
         }
 
         public override string ToString()

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.PubSubEvents;
+using Microsoft.Practices.Prism.Regions;
+
+namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
+{
+    /// <summary>
+    /// The WPF side of <see cref="COMRunner.ShowModal"/>: the application, the main window, the
+    /// modules and the modal loop.
+    /// </summary>
+    internal static class Shell
+    {
+        public static void ShowModal(COMRunner runner)
+        {
+            // A native host has no WPF application. It is made once per process and outlives the
+            // window, so ShowModal can run again.
+            if (Application.Current == null)
+            {
+                new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            }
+
+            using (var bootstrapper = new Bootstrapper(runner))
+            {
+                bootstrapper.Run(RegionManager.Default);
+                var container = bootstrapper.Container;
+
+                // The menu of the window reads ShowSaveAsMenuItem when the window is built.
+                var globalCommands = container.GetExportedValue<GlobalCommands>();
+                globalCommands.ShowSaveAsMenuItem = runner.ShowSaveAsMenuItem;
+                globalCommands.SaveAs += (sender, e) => runner.RaiseSaveAs(e.Filename, e.Style);
+
+                // Made before the window, so it hears CloseEvent before the window closes.
+                var interactions = new ShellInteractions(container.GetExportedValue<IEventAggregator>());
+                var window = container.GetExportedValue<MainWindow>();
+                interactions.Attach(window);
+
+                foreach (IModule module in container.GetExportedValues<IModule>())
+                {
+                    module.Initialize();
+                }
+
+                if (runner.OwnerWindow != 0)
+                {
+                    new WindowInteropHelper(window).Owner = new IntPtr(runner.OwnerWindow);
+                }
+
+                Application.Current.MainWindow = window;
+                try
+                {
+                    window.ShowDialog();
+                }
+                finally
+                {
+                    Application.Current.MainWindow = null;
+                    ReleaseRegions(window);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Unmarks the region hosts of the window and of every view in a region (shown or not), so
+        /// that the regions and their views go with this run and the next window starts empty.
+        /// </summary>
+        private static void ReleaseRegions(Window window)
+        {
+            var roots = new List<object> { window };
+            roots.AddRange(RegionManager.Default.Regions.SelectMany(region => region.Views));
+            foreach (DependencyObject root in roots.OfType<DependencyObject>())
+            {
+                UnmarkRegionHosts(root);
+            }
+        }
+
+        private static void UnmarkRegionHosts(DependencyObject element)
+        {
+            // Children first: unmarking a host takes its view, and the hosts in it, off the tree.
+            foreach (DependencyObject child in LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().ToList())
+            {
+                UnmarkRegionHosts(child);
+            }
+
+            if (element is ContentControl && RegionManager.GetRegionName(element) != null)
+            {
+                RegionManager.SetRegionName(element, null);
+            }
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Data;
+using System.Windows.Media;
+using Microsoft.Practices.ServiceLocation;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
+
+namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Controls
+{
+    /// <summary>Negates a bool both ways (for example "overwrite" as not "append").</summary>
+    [ValueConversion(typeof(bool), typeof(bool))]
+    public class InverseBooleanConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool && (bool)value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool && (bool)value);
+        }
+    }
+
+    /// <summary>Shows a gallery <see cref="Drawing"/> in an Image; null stays null.</summary>
+    [ValueConversion(typeof(Drawing), typeof(ImageSource))]
+    public class DrawingToImageSourceConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var drawing = value as Drawing;
+            return drawing == null ? null : new DrawingImage(drawing);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// Shows an image resource whatever its kind: a Drawing or an ImageSource becomes an Image, a
+    /// ControlTemplate becomes a Control using it, and anything else is shown as it is.
+    /// </summary>
+    public class ImageResourceConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var drawing = value as Drawing;
+            var source = drawing != null ? new DrawingImage(drawing) : value as ImageSource;
+            if (source != null)
+            {
+                return new System.Windows.Controls.Image { Source = source, Stretch = Stretch.Uniform };
+            }
+
+            var template = value as System.Windows.Controls.ControlTemplate;
+            if (template != null)
+            {
+                return new System.Windows.Controls.Control { Template = template };
+            }
+
+            return value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// Shows any value as invariant text, so a combo box of text values can select a typed value
+    /// (for example the int 3 as the valid value "3").
+    /// </summary>
+    public class InvariantTextConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value;
+        }
+    }
+
+    /// <summary>
+    /// Turns an option (<see cref="IDisplayable"/>) into the views its edit providers make, through
+    /// the exported IViewLocator&lt;IDisplayable&gt;. Each conversion builds new views.
+    /// </summary>
+    public class OptionViewsConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var option = value as IDisplayable;
+            if (option == null)
+            {
+                return null;
+            }
+
+            var locator = ServiceLocator.Current.GetInstance<IViewLocator<IDisplayable>>();
+            return locator.GetViews(new[] { option }).Select(x => x.View).ToList();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// Turns a display group into the views its group edit providers make, through the exported
+    /// IViewLocator&lt;IDisplayGroup&gt;. Each conversion builds new views.
+    /// </summary>
+    public class GroupViewsConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var group = value as IDisplayGroup;
+            if (group == null)
+            {
+                return null;
+            }
+
+            var locator = ServiceLocator.Current.GetInstance<IViewLocator<IDisplayGroup>>();
+            return locator.GetViews(new[] { group }).Select(x => x.View).ToList();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
