@@ -9,13 +9,21 @@ using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Controls
 {
-    /// <summary>Negates a bool both ways (for example "overwrite" as not "append").</summary>
+    /// <summary>
+    /// Negates a bool both ways (for example "overwrite" as not "append"). Bound to a Visibility,
+    /// false shows the element and true collapses it.
+    /// </summary>
     [ValueConversion(typeof(bool), typeof(bool))]
     public class InverseBooleanConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return !(value is bool && (bool)value);
+            bool result = !(value is bool && (bool)value);
+            if (targetType == typeof(System.Windows.Visibility))
+            {
+                return result ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            }
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

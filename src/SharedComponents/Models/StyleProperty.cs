@@ -35,10 +35,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
             get { return _node; }
         }
 
+        /// <summary>The typed value; setting null stores the default value.</summary>
         public object Value
         {
             get { return Descriptor.Parse(_node.Section.GetValue(Name)); }
-            set { _node.Section.SetValue(Name, Descriptor.Format(value)); }
+            set { _node.Section.SetValue(Name, Descriptor.Format(value ?? Descriptor.DefaultValue)); }
         }
 
         /// <summary>The value as text with its $(NAME) macros replaced.</summary>

@@ -42,7 +42,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
         {
             string id = HierarchyXml.Text(element, HierarchyXml.Id);
             string displayName = HierarchyXml.Text(element, HierarchyXml.DisplayName);
-            return new Option(id, displayName.Length > 0 ? displayName : id, model.GetStyleProperty(id), parent);
+            StyleProperty property = model.GetStyleProperty(id);
+            if (displayName.Length == 0)
+                displayName = property == null ? id : property.Descriptor.DisplayName;
+            return new Option(id, displayName, property, parent);
         }
 
         public override string ToString()

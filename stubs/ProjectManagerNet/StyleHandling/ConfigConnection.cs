@@ -1,18 +1,20 @@
 // Stand-in for the ProjectManagerNet library (Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling): written from this project's callers.
+using System;
 using System.IO;
 using Pelrenor.PersonalISOGEN.ProjectManagerNet.Configuration;
 
 namespace Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling
 {
     /// <summary>
-    /// Where the configuration files are: by default the Config folder beside this library.
+    /// Where the configuration files are: by default the Config folder beside this library
+    /// (its original location, also when the library runs from a shadow copy).
     /// </summary>
     public class ConfigConnection
     {
         private StyleConfiguration _configuration;
 
         public ConfigConnection()
-            : this(Path.Combine(Path.GetDirectoryName(typeof(ConfigConnection).Assembly.Location), "Config"))
+            : this(Path.Combine(Path.GetDirectoryName(new Uri(typeof(ConfigConnection).Assembly.CodeBase).LocalPath), "Config"))
         {
         }
 

@@ -110,24 +110,36 @@ namespace Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling
         /// </summary>
         public PropertyCollection OpenPropertyCollection(string path)
         {
+            PropertyCollection collection = FindCollection(path);
             int dot = path.LastIndexOf('.');
-            PropertySection owner = dot < 0 ? Root : OpenPropertySection(path.Substring(0, dot));
-            string name = path.Substring(dot + 1);
-            if (owner.GetKind(name) == PropertySection.MemberKind.Collection)
-                return owner.OpenCollection(name);
-            int ownerDot = path.LastIndexOf('.', dot - 1);
+            if (collection == null && dot > 0)
+            {
+                collection = FindCollection(path.Substring(0, dot));
+                if (collection != null && collection.MemberName != path.Substring(dot + 1))
+                    collection = null;
+            }
+            if (collection == null)
+                throw new ArgumentException("No collection " + path);
+            return collection;
+        }
+
+        private PropertyCollection FindCollection(string containerPath)
+        {
+            int dot = containerPath.LastIndexOf('.');
+            PropertySection owner = Root;
             if (dot > 0)
             {
-                PropertySection grandOwner = ownerDot < 0 ? Root : OpenPropertySection(path.Substring(0, ownerDot));
-                string container = path.Substring(ownerDot + 1, dot - ownerDot - 1);
-                if (grandOwner.GetKind(container) == PropertySection.MemberKind.Collection)
+                try
                 {
-                    PropertyCollection collection = grandOwner.OpenCollection(container);
-                    if (collection.MemberName == name)
-                        return collection;
+                    owner = OpenPropertySection(containerPath.Substring(0, dot));
+                }
+                catch (ArgumentException)
+                {
+                    return null;
                 }
             }
-            throw new ArgumentException("No collection " + path);
+            string name = containerPath.Substring(dot + 1);
+            return owner.GetKind(name) == PropertySection.MemberKind.Collection ? owner.OpenCollection(name) : null;
         }
 
         /// <summary>
@@ -288,13 +300,10 @@ namespace Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling
             var log = new List<string> { "Importing " + fragmentPath + " into style " + Name };
             var actions = new List<Action>();
             var errors = new List<string>();
+            XElement root = null;
             try
             {
-                XElement root = XDocument.Load(fragmentPath).Root;
-                if (!string.Equals(root.Name.LocalName, "StyleFragment", StringComparison.OrdinalIgnoreCase))
-                    errors.Add("Not a style fragment: the root is " + root.Name.LocalName);
-                else
-                    CollectImport(root, Root, actions, errors, log);
+                root = XDocument.Load(fragmentPath).Root;
             }
             catch (Exception ex)
             {
@@ -302,6 +311,10 @@ namespace Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling
                     throw;
                 errors.Add("Unable to read the fragment: " + ex.Message);
             }
+            if (root != null && !string.Equals(root.Name.LocalName, "StyleFragment", StringComparison.OrdinalIgnoreCase))
+                errors.Add("Not a style fragment: the root is " + root.Name.LocalName);
+            else if (root != null)
+                CollectImport(root, Root, actions, errors, log);
             bool succeeded = errors.Count == 0;
             if (succeeded)
                 actions.ForEach(a => a());
