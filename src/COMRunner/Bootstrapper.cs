@@ -88,7 +88,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
         /// </summary>
         internal static IStyleModel LoadStyle(string path)
         {
-            throw new NotImplementedException();
+            return StyleModelFactory.FromStyle(new ProjectManagerNet.StyleHandling.Style(path), path);
         }
 
         public void Dispose()

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.XamlUtilities;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
@@ -39,6 +41,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
                 var interactions = new ShellInteractions(container.GetExportedValue<IEventAggregator>());
                 var window = container.GetExportedValue<MainWindow>();
                 interactions.Attach(window);
+                var viewModel = (MainWindowViewModel)window.DataContext;
+                HelpProvider.HelpFileBasePath = viewModel.HelpFileBasePath;
+                HelpProvider.HelpFile = viewModel.HelpFileName;
 
                 foreach (IModule module in container.GetExportedValues<IModule>())
                 {

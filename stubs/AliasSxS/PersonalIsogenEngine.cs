@@ -10,11 +10,11 @@ using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 
-namespace AliasSxS.Engine
+namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.AliasSxS
 {
     /// <summary>
-    /// The engine's interface; a copy of Pelrenor.PersonalISOGEN.ISOGENControlPanel.AliasSxS.PersonalIsogen
-    /// (same GUID, member order and dispatch ids).
+    /// The engine's interface: a copy of the control panel's embedded interop type of the same full
+    /// name (same GUID, member order and dispatch ids), so the two are equivalent types.
     /// </summary>
     [ComImport]
     [Guid("356F1DD8-D9BF-4E94-8EEB-4BB71609F2E4")]
@@ -52,24 +52,9 @@ namespace AliasSxS.Engine
         void GetHandshakeTime(ref int year, ref int month, ref int day, ref int hour, ref int minute);
     }
 
-    /// <summary>
-    /// A copy of QuareVo.IOutputFile (same GUID and dispatch ids).
-    /// </summary>
-    [ComImport]
-    [Guid("7D0F4F21-784D-49FF-9FCC-B44F8B82FB3F")]
-    [TypeIdentifier]
-    public interface IOutputFile
-    {
-        [DispId(2)]
-        string Name { get; set; }
-
-        [DispId(3)]
-        string Type { get; set; }
-    }
-
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.None)]
-    public class OutputFile : IOutputFile
+    public class OutputFile : QuareVo.IOutputFile
     {
         public OutputFile(string name, string type)
         {
@@ -96,7 +81,7 @@ namespace AliasSxS.Engine
 
         public const string RefusalText = "Handshake refused: no licence is available to this engine, so no drawing was produced.";
 
-        private readonly List<IOutputFile> _outputFiles = new List<IOutputFile>();
+        private readonly List<QuareVo.IOutputFile> _outputFiles = new List<QuareVo.IOutputFile>();
 
         public PersonalIsogenEngine()
         {
@@ -183,5 +168,24 @@ namespace AliasSxS.Engine
                 return null;
             }
         }
+    }
+}
+
+namespace QuareVo
+{
+    /// <summary>
+    /// A copy of the control panel's embedded interop type QuareVo.IOutputFile (same full name, GUID
+    /// and dispatch ids), so the two are equivalent types.
+    /// </summary>
+    [ComImport]
+    [Guid("7D0F4F21-784D-49FF-9FCC-B44F8B82FB3F")]
+    [TypeIdentifier]
+    public interface IOutputFile
+    {
+        [DispId(2)]
+        string Name { get; set; }
+
+        [DispId(3)]
+        string Type { get; set; }
     }
 }

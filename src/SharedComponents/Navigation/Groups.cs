@@ -170,7 +170,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
             {
                 try
                 {
-                    selected = locator.GetInstance<INavigationStateService>().SelectedReport;
+                    INavigationStateService state = locator.GetInstance<INavigationStateService>();
+                    selected = state == null ? null : state.SelectedReport;
                 }
                 catch (ActivationException)
                 {

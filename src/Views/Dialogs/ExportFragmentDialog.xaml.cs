@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.XamlUtilities;
 
@@ -17,9 +16,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Views.Dialogs
         public ExportFragmentDialog()
         {
             InitializeComponent();
-            Heading.Text = Resources.ExportFragmentDialog_ScreenTitle;
-            OkButton.Content = Resources.ExportFragmentDialog_OK;
-            CancelButton.Content = Resources.ExportFragmentDialog_Cancel;
+            Heading.Text = Properties.Resources.ExportFragmentDialog_ScreenTitle;
+            OkButton.Content = Properties.Resources.ExportFragmentDialog_OK;
+            CancelButton.Content = Properties.Resources.ExportFragmentDialog_Cancel;
         }
 
         private ExportFragmentViewModel ViewModel
@@ -31,7 +30,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Views.Dialogs
         {
             if (ViewModel.ExportRootItems.Count == 0)
             {
-                MessageBox.Show(this, Resources.ExportFragment_InvalidExportSet, Title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(this, Properties.Resources.ExportFragment_InvalidExportSet, Title, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -54,7 +53,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Views.Dialogs
         /// </summary>
         private bool Browse()
         {
-            var dialog = new SaveFileDialog { Filter = Resources.AllFilesBrowseFilter, DefaultExt = ".xml", FileName = ViewModel.Path };
+            var dialog = new SaveFileDialog { Filter = Properties.Resources.AllFilesBrowseFilter, DefaultExt = ".xml", FileName = ViewModel.Path };
             if (dialog.ShowDialog(this) != true)
             {
                 return false;

@@ -1,5 +1,4 @@
 using System.Windows;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Views.Dialogs
@@ -12,11 +11,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Views.Dialogs
         public SettingsDialog()
         {
             InitializeComponent();
-            Title = Resources.SettingsDialog_ScreenTitle;
-            Subtitle.Text = Resources.SettingsDialog_ScreenSubtitle;
-            DrawingUnitsLabel.Content = Resources.SettingsDialog_DrawingUnits;
-            OkButton.Content = Resources.SettingsDialog_OK;
-            CancelButton.Content = Resources.SettingsDialog_Cancel;
+            Title = Properties.Resources.SettingsDialog_ScreenTitle;
+            Subtitle.Text = Properties.Resources.SettingsDialog_ScreenSubtitle;
+            DrawingUnitsLabel.Content = Properties.Resources.SettingsDialog_DrawingUnits;
+            OkButton.Content = Properties.Resources.SettingsDialog_OK;
+            CancelButton.Content = Properties.Resources.SettingsDialog_Cancel;
         }
 
         private void OnOk(object sender, RoutedEventArgs e)
