@@ -81,6 +81,42 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         }
 
         [Fact]
+        public void ReportGroupShowsTheReportListThenTheReportsAttributeGroupsAndPanes()
+        {
+            Category category = LoadCategory(LoadStyle(), @"
+<Categories>
+  <Category Identifier='4'>
+    <ReportGroup Identifier='20' DisplayName='Reports'>
+      <Report Name='MaterialList' DisplayName='Material list'>
+        <Attributes Context='Component' DisplayName='Component columns' />
+        <Pane Identifier='1' DisplayName='Output'><Option Id='Supplementary.ReportFiles' /></Pane>
+      </Report>
+      <Report Name='NeutralReportFile' />
+    </ReportGroup>
+  </Category>
+</Categories>");
+            var group = Assert.IsType<ReportGroup>(category.Children.Single());
+            Report material = group.Reports[0];
+
+            List<IDisplayGroup> shown = group.ToDisplayGroups().ToList();
+
+            Assert.Equal(new[] { "-1", "Component", "1" }, shown.Select(g => g.Identifier));
+            Assert.Equal(group.Reports, shown[0].Displayables);
+            Assert.Same(material, shown[1].Displayables.Single());
+            Assert.Equal("Reports.MaterialList", material.PMObject);
+            material.ReportDefinition.IsEnabled = false;
+            Assert.False(material.IsEnabled);
+            // The report files option names a table, and reaches its report through its pane.
+            var option = (Option)shown[2].Displayables.Single();
+            Assert.IsType<StyleCollectionNode>(option.DisplayableItem);
+            Assert.Same(material, ((Pane)option.Parent).Parent);
+
+            var all = new List<IDisplayable>();
+            group.GetDisplayables(all);
+            Assert.Equal(new IDisplayable[] { material, option, group.Reports[1] }, all);
+        }
+
+        [Fact]
         public void SearchResultsAreFoundAgainAndASecondSearchWithTheSameTextReplacesTheFirst()
         {
             var option = new Option("Drawing.Controls.Units", "Units", null, null);

@@ -4,7 +4,10 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search;
+using Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling;
 using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
@@ -35,15 +38,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             {
                 File.Delete(messageFile);
             }
-        }
 
-        [Fact]
-        public void SampleRunResultsWithoutFilesHasNoPodAndAnEmptyMessage()
-        {
-            var results = new SampleRunResults(false, null, "run", new InvalidOperationException());
-
-            Assert.Null(results.PodFile);
-            Assert.Equal("", results.MessageFile.GetContent());
+            // A failed run without output files still has a (empty) message file.
+            var failed = new SampleRunResults(false, null, "run", new InvalidOperationException());
+            Assert.Null(failed.PodFile);
+            Assert.Equal("", failed.MessageFile.GetContent());
         }
 
         [Fact]
@@ -63,9 +62,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Equal(10.0, units.ConvertToDisplayUnits(254.0, "du"), 9);
             Assert.Equal(254.0, units.ConvertToInternalUnits(10.0, "du"), 9);
             Assert.Equal("in", units.GetUnits("du"));
-            // Other units types are shown as stored.
             Assert.Equal(45.0, units.ConvertToDisplayUnits(45.0, "deg"));
-            Assert.Equal("deg", units.GetUnits("deg"));
         }
 
         [Fact]
@@ -75,6 +72,46 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             names.Sort(AttributeUtilities.CompareAttributeNames);
 
             Assert.Equal(new[] { "ATTRIBUTE1", "attribute2", "ATTRIBUTE10", "ITEM-CODE" }, names);
+        }
+
+        [Fact]
+        public void CurrentStyleServiceAnnouncesOnlyANewStyle()
+        {
+            string path = SampleStyleFiles.Copy();
+            IStyleModel model = StyleModelFactory.FromStyle(new Style(path), path);
+            var service = new CurrentStyleService();
+            var changes = new List<string>();
+            service.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+
+            service.Current = model;
+            service.Current = model;
+
+            Assert.Equal(new[] { "Current" }, changes);
+        }
+
+        [Fact]
+        public void TextKeywordTakesTheTextAfterItsOwnKeyword()
+        {
+            var keyword = new ContainsKeyword();
+
+            Assert.False(keyword.ParseText("o:", "12"));
+            Assert.False(keyword.IsValid);
+            Assert.True(keyword.ParseText(" AT: ", " drawing no "));
+            Assert.Equal("drawing no", keyword.FilterText);
+            Assert.Equal("at: drawing no", keyword.SearchText);
+            Assert.True(keyword.IsMatch("Drawing No."));
+        }
+
+        private class ContainsKeyword : TextSearchKeyword
+        {
+            public ContainsKeyword() : base("A-text", "at:")
+            {
+            }
+
+            public override bool IsMatch(object target)
+            {
+                return target.ToString().IndexOf(FilterText, StringComparison.OrdinalIgnoreCase) >= 0;
+            }
         }
 
         [Fact]

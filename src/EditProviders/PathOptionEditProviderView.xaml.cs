@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
 {
@@ -44,7 +43,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
         {
             FileDialog dialog = dialogType == "OpenFile" ? (FileDialog)new OpenFileDialog() : new SaveFileDialog();
             dialog.Title = ((PathOptionEditProviderViewModel)DataContext).DisplayName;
-            dialog.Filter = Resources.AllFilesBrowseFilter;
+            dialog.Filter = Properties.Resources.AllFilesBrowseFilter;
             try
             {
                 dialog.FileName = Path.GetFileName(current);

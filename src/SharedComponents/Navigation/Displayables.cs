@@ -9,8 +9,8 @@ using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
 {
     /// <summary>
-    /// A style option: an &lt;Option Id="property.path"/&gt; element and the style property at
-    /// that path.
+    /// A style option: an &lt;Option Id="dotted.path"/&gt; element and the style property (or
+    /// else the collection, or else the section) at that path.
     /// </summary>
     public class Option : IDisplayable
     {
@@ -27,7 +27,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
 
         public string DisplayName { get; private set; }
 
-        /// <summary>The style property edited, from IStyleModel.GetStyleProperty(Id).</summary>
+        /// <summary>The StyleProperty (or StyleCollectionNode, or StyleNode) at the path Id.</summary>
         public object DisplayableItem { get; private set; }
 
         public string PMObject
@@ -45,7 +45,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
             StyleProperty property = model.GetStyleProperty(id);
             if (displayName.Length == 0)
                 displayName = property == null ? id : property.Descriptor.DisplayName;
-            return new Option(id, displayName, property, parent);
+            // An option may also name a table (collection) or a section of the style.
+            object item = (object)property ?? (object)model.GetStyleCollection(id) ?? model.GetStyleNode(id);
+            return new Option(id, displayName, item, parent);
         }
 
         public override string ToString()

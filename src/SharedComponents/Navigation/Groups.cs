@@ -115,7 +115,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
     public class ReportGroup : GroupBase
     {
         /// <summary>Identifier of the display group listing the reports.</summary>
-        public const int ReportsPaneIdentifier = -1;
+        private const int ReportsPaneIdentifier = -1;
 
         private Pane _reportsPane;
 
@@ -129,11 +129,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
 
         public override IEnumerable<IDisplayGroup> ToDisplayGroups()
         {
-            var groups = new List<IDisplayGroup>();
             if (Reports.Count == 0)
                 return base.ToDisplayGroups();
 
-            groups.Add(_reportsPane);
+            var groups = new List<IDisplayGroup> { _reportsPane };
             groups.AddRange(SelectedReport().DisplayGroups);
             groups.AddRange(base.ToDisplayGroups());
             return groups;

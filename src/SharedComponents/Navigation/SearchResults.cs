@@ -64,7 +64,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
     public class SearchResultsCategory : Category
     {
         /// <summary>Identifier of the search results category.</summary>
-        public const string SearchResultsIdentifier = "SearchResults";
+        private const string SearchResultsIdentifier = "SearchResults";
 
         private int _searchCount;
 
