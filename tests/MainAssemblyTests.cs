@@ -69,7 +69,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             NavigationHierarchy.ApplyLocalization(doc, file, _reporter);
 
             Assert.Equal(new[] { "Firma", "Welds" }, doc.Root.Elements().Select(e => (string)e.Attribute("DisplayName")));
-            Assert.Equal(new[] { ErrorLevel.SystemError, ErrorLevel.UserError }, _reporter.Messages.Select(m => m.Level));
+            Assert.Equal(2, _reporter.Messages.Count);
+            Assert.Equal(ErrorLevel.SystemError, _reporter.Messages[0].Level);
+            Assert.Equal(ErrorLevel.UserError, _reporter.Messages[1].Level);
             Assert.Contains("no match", _reporter.Messages[0].Information);
             Assert.Equal("//Category[@Identifier='9']", _reporter.Messages[1].Information);
         }
@@ -109,7 +111,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Same(doc, NavigationHierarchy.ApplyCustomization(doc, missing, _reporter));
             Assert.Same(doc, NavigationHierarchy.ApplyCustomization(doc, broken, _reporter));
 
-            Assert.Equal(new[] { ErrorLevel.SystemError, ErrorLevel.SystemError }, _reporter.Messages.Select(m => m.Level));
+            Assert.Equal(2, _reporter.Messages.Count);
+            Assert.All(_reporter.Messages, m => Assert.Equal(ErrorLevel.SystemError, m.Level));
             Assert.Contains(missing, _reporter.Messages[0].Text);
         }
 

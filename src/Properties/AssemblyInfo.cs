@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Windows;
 
 [assembly: AssemblyTitle("ISOGEN Control Panel")]
 [assembly: AssemblyDescription("Edits the drawing options of an ISOGEN style.")]
@@ -15,9 +14,6 @@ using System.Windows;
 
 // The ID of the type library (COMRunner.tlb) when this assembly is exposed to COM.
 [assembly: Guid("cff16d35-325b-4231-82da-98846d7fe969")]
-
-// Generic control styles, if any, are in this assembly's Themes/Generic.xaml.
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
