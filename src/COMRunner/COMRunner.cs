@@ -7,7 +7,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
     /// <summary>
     /// Handler of <see cref="IRunnerEvents.OnSaveAs"/>.
     /// </summary>
-    [ComVisible(false)]
     public delegate void OnSaveAsDelegate(string filename, Style newStyle);
 
     /// <summary>
