@@ -4,7 +4,8 @@ using System.IO;
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ExampleHost
 {
     /// <summary>
-    /// What a COM host does: create the runner, give it a style, show it.
+    /// What a COM host does: create the runner, give it a style, offer Save As and hear of it,
+    /// show it.
     /// </summary>
     internal static class Program
     {
@@ -13,6 +14,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ExampleHost
         {
             var runner = new COMRunner.COMRunner();
             runner.StyleTemplatePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleStyle.xml");
+            runner.ShowSaveAsMenuItem = true;
+            runner.OnSaveAs += (filename, newStyle) => Console.WriteLine("Style saved as " + filename);
             runner.ShowModal();
         }
     }

@@ -51,6 +51,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
         public void Run(IRegionManager regionManager)
         {
             var messageReporter = new MessageReporterService(LogPath);
+            var locator = new MefServiceLocatorAdapter(Container);
 
             var batch = new CompositionBatch();
             batch.AddExportedValue(Catalog);
@@ -59,9 +60,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
             batch.AddExportedValue("FileLocatorService.Configuration", CreateConfiguration(_runner));
             batch.AddExportedValue<ILoggerFacade>(messageReporter);
             batch.AddExportedValue<IMessageReporterService>(messageReporter);
+            batch.AddExportedValue<IServiceLocator>(locator);
             Container.Compose(batch);
 
-            var locator = new MefServiceLocatorAdapter(Container);
             ServiceLocator.SetLocatorProvider(() => locator);
 
             Container.GetExportedValue<ICurrentStyleService>().Current = LoadStyle(_runner.StyleTemplatePath);

@@ -4,8 +4,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Events;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.XamlUtilities;
+using Pelrenor.UX.WPF.Toolkit;
+using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
@@ -50,6 +54,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
                     module.Initialize();
                 }
 
+                AddThemeMenu(window, container.GetExportedValue<IThemeService>(), container.GetExportedValue<IEventAggregator>());
+
                 if (runner.OwnerWindow != 0)
                 {
                     new WindowInteropHelper(window).Owner = new IntPtr(runner.OwnerWindow);
@@ -66,6 +72,22 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
                     ReleaseRegions(window);
                 }
             }
+        }
+
+        /// <summary>
+        /// Adds a Theme submenu after Options, one entry per theme the module registered; an entry
+        /// publishes ChangeThemeEvent with the theme's name, which the resource manager applies.
+        /// </summary>
+        private static void AddThemeMenu(MainWindow window, IThemeService themes, IEventAggregator eventAggregator)
+        {
+            var changeTheme = new DelegateCommand<string>(name => eventAggregator.GetEvent<ChangeThemeEvent>().Publish(name));
+            var themeMenu = new UxtHomeMenuItem { Text = Properties.Resources.HomeMenuTheme };
+            foreach (var theme in themes.Themes)
+            {
+                themeMenu.Items.Add(new UxtHomeMenuItem { Text = theme.Name, Command = changeTheme, CommandParameter = theme.Name });
+            }
+
+            window.UxtWindowContent.HomeMenuItems.Insert(2, themeMenu);
         }
 
         /// <summary>

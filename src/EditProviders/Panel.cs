@@ -280,8 +280,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             // An empty list leaves the current selection alone.
             if (sortedList.Count > 0) {
                 // The index is clamped to the last item. For example, an index of 5 on a 3-item
-                // list selects item 2. An index of -1, which IndexOf returns when the item is
-                // absent, is passed through unchanged.
+                // list selects item 2.
                 nodeIndex = Math.Min(nodeIndex, sortedList.Count - 1);
                 Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels.ReportPreviewViewModel previewModel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels.ReportPreviewViewModel>();
                 // The null check guards against the locator returning null. Locators that throw
@@ -322,8 +321,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             // the list.
             _selectedReport.ReportDefinition.ReportGroups.SelectedGroup.DataChanged(true, true);
             visibleAttributes = _selectedReport.ReportDefinition.ReportGroups.SelectedGroup.SortedColumns.ToList();
-            // The newly added node becomes the selected report item.
-            _selectedReport.ReportDefinition.ReportGroups.SelectedReportItem = _selectedReport.ReportDefinition.ReportSettingsCollectionNode[attributeIndex];
+            // The newly added node becomes the selected report item of the preview, which shows
+            // these columns.
+            SelectPreviousReportItem(visibleAttributes, visibleAttributes.IndexOf(_selectedReport.ReportDefinition.ReportSettingsCollectionNode[attributeIndex]));
         }
         
         /// <summary>
@@ -356,11 +356,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
                 // The remaining columns are moved before the node is taken out, because the
                 // locator is given the list that still holds it.
                 _selectedReport.ReportDefinition.AttributeLocator.RelocateAfterNode(originalAttributes, node);
+                // The node's place is taken while the list still holds it; after Remove it is
+                // gone from the sorted columns and IndexOf would give -1.
+                int originalIndex = originalAttributes.IndexOf(node);
                 _selectedReport.ReportDefinition.ReportSettingsCollectionNode.Remove(node);
                 originalAttributes = _selectedReport.ReportDefinition.SortedColumns.ToList();
-                // This list is taken after Remove, so IndexOf is -1 if the node is no longer among
-                // the sorted columns.
-                int originalIndex = originalAttributes.IndexOf(node);
                 SelectPreviousReportItem(originalAttributes, originalIndex);
             }
         }

@@ -323,6 +323,12 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties {
             }
         }
         
+        public static string HomeMenuTheme {
+            get {
+                return ResourceManager.GetString("HomeMenuTheme", resourceCulture);
+            }
+        }
+        
         public static string IConfigureSearchKeywordName {
             get {
                 return ResourceManager.GetString("IConfigureSearchKeywordName", resourceCulture);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search
@@ -46,9 +47,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search
 
     /// <summary>
     /// A search keyword followed by free text, such as "at: pipe": the text after the keyword is
-    /// the <see cref="FilterText"/> that derived classes match against.
+    /// the <see cref="FilterText"/> that derived classes match against. FilterText changes are
+    /// notified, so the keyword's editor follows text typed in the search box.
     /// </summary>
-    public abstract class TextSearchKeyword : ISearchKeyword
+    public abstract class TextSearchKeyword : ISearchKeyword, INotifyPropertyChanged
     {
         private string _filterText = "";
 
@@ -59,6 +61,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search
         }
 
         public event EventHandler<EventArgs> UpdateSearchText;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public string DisplayName { get; private set; }
 
@@ -74,6 +78,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search
                 if (value == _filterText)
                     return;
                 _filterText = value;
+                RaiseFilterTextChanged();
                 var handler = UpdateSearchText;
                 if (handler != null)
                     handler(this, EventArgs.Empty);
@@ -97,8 +102,20 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search
         {
             if (keyword == null || !keyword.Trim().Equals(Keyword, StringComparison.OrdinalIgnoreCase))
                 return false;
-            _filterText = (data ?? "").Trim();
+            string filterText = (data ?? "").Trim();
+            if (filterText != _filterText)
+            {
+                _filterText = filterText;
+                RaiseFilterTextChanged();
+            }
             return true;
+        }
+
+        private void RaiseFilterTextChanged()
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs("FilterText"));
         }
 
         public abstract bool IsMatch(object target);

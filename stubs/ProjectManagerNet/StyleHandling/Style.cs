@@ -356,8 +356,12 @@ namespace Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling
                     case PropertySection.MemberKind.Collection:
                         actions.Add(() =>
                         {
+                            // The container element stays, so models keyed on it see the new items;
+                            // like a property, an equal collection is no change.
                             PropertySection container = target.OpenSection(name);
-                            container.GetElement(true).ReplaceWith(new XElement(element));
+                            if (XNode.DeepEquals(container.GetElement(true), element))
+                                return;
+                            container.GetElement(true).ReplaceAll(element.Attributes(), element.Nodes());
                             RaiseChanged(new StyleChangedEventArgs(StyleChangeKind.Collection, container.SectionPath, container.SectionPath, container.GetElement(false), null));
                         });
                         log.Add("Replaced the collection " + path);

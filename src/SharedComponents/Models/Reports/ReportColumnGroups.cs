@@ -8,14 +8,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
 {
     /// <summary>
     /// The column groups of a report (the values of the columns' Group: the configured valid
-    /// values first, then any others found), the selected group and the selected column.
+    /// values first, then any others found), and the selected group.
     /// </summary>
     public class ReportColumnGroups : INotifyPropertyChanged
     {
         private readonly ReportDefinition _reportDefinition;
         private readonly ObservableCollection<ReportColumnGroup> _groups = new ObservableCollection<ReportColumnGroup>();
         private ReportColumnGroup _selectedGroup;
-        private StyleNode _selectedReportItem;
 
         internal ReportColumnGroups(ReportDefinition reportDefinition)
         {
@@ -48,17 +47,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
             {
                 _selectedGroup = value;
                 RaisePropertyChanged("SelectedGroup");
-            }
-        }
-
-        /// <summary>The column being edited.</summary>
-        public StyleNode SelectedReportItem
-        {
-            get { return _selectedReportItem; }
-            set
-            {
-                _selectedReportItem = value;
-                RaisePropertyChanged("SelectedReportItem");
             }
         }
 
