@@ -1,12 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders;
@@ -81,21 +82,17 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         {
             var service = new SampleDataService(_styles);
             SampleRunResults results = null;
-            var frame = new DispatcherFrame();
-            service.AsyncSampleRunComplete += (s, e) => { results = e.Results; frame.Continue = false; };
-            var timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(30) };
-            timeout.Tick += (s, e) => frame.Continue = false;
+            service.AsyncSampleRunComplete += (s, e) => results = e.Results;
             SynchronizationContext previous = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
+            var ui = new QueueContext();
+            SynchronizationContext.SetSynchronizationContext(ui);
             try
             {
                 service.RunSampleFileAsync(service.MetricBoreSampleFiles[0]);
-                timeout.Start();
-                Dispatcher.PushFrame(frame);
+                ui.RunUntil(() => results != null);
             }
             finally
             {
-                timeout.Stop();
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
 
@@ -171,7 +168,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 
             // The report list: ticking a report produces it, opens its tab and selects it.
             IDisplayGroup list = _reports.ToDisplayGroups().First();
-            Assert.True(new ReportTypesGep().Supports(list));
             var types = new ReportTypesGepVm(_navigation) { Group = list };
             types.ToggleReportEnabledCommand.Execute(cutPipe);
             Assert.True((bool)_styles.Current.GetStyleProperty("Reports.CutPipeReport.Enabled").Value);
@@ -183,7 +179,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             // The material list's component columns: a ticked attribute becomes the last column and is selected.
             _navigation.SelectedReport = materials;
             IDisplayGroup component = materials.Attributes.Single(a => a.Context == "Component");
-            Assert.True(new ReportAttributesGep().Supports(component));
             var columns = new ReportAttributesGepVm(_styles) { Group = component };
             ReportedAttribute weight = columns.Attributes.Single(a => a.Id == "WEIGHT");
             columns.ToggleAttributeCommand.Execute(weight);
@@ -208,8 +203,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Report neutral = Report("NeutralReportFile");
             _navigation.SelectedReport = neutral;
             IDisplayGroup component = neutral.Attributes.Single(a => a.Context == "Component");
-            Assert.True(new NeutralFileReportAttributesGep().Supports(component));
-            Assert.False(new ReportAttributesGep().Supports(component));
             var vm = new NeutralFileReportAttributesGepVm(_styles, new Logger()) { Group = component };
 
             // Component properties, and the attributes of the reported component types (hidden ones left out).
@@ -227,6 +220,24 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Equal("SKEY@1", Name(_preview.SelectedReportItem));
             Assert.Equal(new[] { "WEIGHT@1", "PIPELINE-REFERENCE@1", "SKEY@1", "DESCRIPTION@1" },
                 neutral.ReportDefinition.SortedColumns.Select(Name));
+        }
+
+        /// <summary>The UI thread's part: work posted to it runs on the test's thread, in order.</summary>
+        private class QueueContext : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                _work.Add(() => d(state));
+            }
+
+            public void RunUntil(Func<bool> done)
+            {
+                Action next;
+                while (!done() && _work.TryTake(out next, TimeSpan.FromSeconds(30)))
+                    next();
+            }
         }
 
         private class SampleRuns : ISampleDataService

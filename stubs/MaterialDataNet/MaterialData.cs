@@ -17,10 +17,11 @@ namespace Pelrenor.PersonalISOGEN.MaterialDataNet
         private const string MaterialFile = "MaterialManager.xml";
 
         /// <summary>
-        /// Loads the material configuration from Config/MaterialManager.xml beside this assembly.
+        /// Loads the material configuration from Config/MaterialManager.xml beside this assembly (its
+        /// original location, also when it runs from a shadow copy).
         /// </summary>
         public MaterialData()
-            : this(Path.Combine(Path.GetDirectoryName(typeof(MaterialData).Assembly.Location), "Config", MaterialFile))
+            : this(Path.Combine(Path.GetDirectoryName(new Uri(typeof(MaterialData).Assembly.CodeBase).LocalPath), "Config", MaterialFile))
         {
         }
 
