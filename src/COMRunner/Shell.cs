@@ -35,6 +35,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
             {
                 bootstrapper.Run(RegionManager.Default);
                 var container = bootstrapper.Container;
+                // Looked up on each call: the GalleryImages catalog joins when the module is built.
+                Models.StyleImages.Resolver = key => Microsoft.Practices.ServiceLocation.ServiceLocator.Current
+                    .GetInstance<GalleryImages.IGalleryImageService>().GetImage(key);
 
                 // The menu of the window reads ShowSaveAsMenuItem when the window is built.
                 var globalCommands = container.GetExportedValue<GlobalCommands>();
