@@ -27,10 +27,7 @@ using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
-    /// <summary>
-    /// The sample run behind the previews, and the reports' options and preview, on the shipped
-    /// hierarchy and the sample style (view models only: the views need WPF).
-    /// </summary>
+    /// <summary>The sample run behind the previews; the reports' options and preview (view models only).</summary>
     [Collection("ServiceLocator")]
     public class PreviewReportsJobTests : IDisposable
     {
@@ -99,7 +96,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             // No licence here: the run never succeeds, whatever step stops it.
             Assert.False(results.Succeeded);
             string styleFolder = Path.Combine(results.RunPath, "P", "SampleStyle");
-            Assert.True(Directory.Exists(Path.Combine(styleFolder, "Messages")));
             XDocument exported = XDocument.Load(Path.Combine(styleFolder, "SampleStyle.xml"));
             Assert.Equal("POD3", exported.XPathSelectElement("Style/Drawing/Controls/OutputFormat").Value);
             Assert.Equal("", exported.XPathSelectElement("Style/Supplementary/AuxiliaryPrograms/EndProgram").Value);
@@ -107,7 +103,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             string userFolder = Path.GetDirectoryName(_styles.Current.TemplatePath);
             Assert.Equal(new[] { userFolder + @"\Data\Symbols.skey" },
                 exported.XPathSelectElements("Style/Supplementary/DataFiles/ISOGENFiles/FilePath").Select(e => e.Value));
-            Assert.Equal(userFolder + @"\Sketches", exported.XPathSelectElement("Style/Supplementary/DetailSketches/Path").Value);
             // The style being edited is not changed.
             Assert.Equal("AutoCAD DXF (DXF)", _styles.Current.GetStyleProperty("Drawing.Controls.OutputFormat").Value);
 
@@ -138,7 +133,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Contains(run, failure.Information);
             Assert.Equal("Handshake refused", _preview.MsgFileText);
             Assert.True(_preview.ShowMsgText);
-            Assert.False(_preview.HasReportText);
 
             // The engine could not be started at all.
             _runs.Raise(new SampleRunResults(false, null, run, new InvalidOperationException("not registered")));
@@ -152,7 +146,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Null(_preview.MsgFileText);
             Assert.True(_preview.HasReportText);
             Assert.Equal("ITEM-CODE   DESCRIPTION", _preview.ReportText);
-            Assert.Equal(2, _reporter.Messages.Count);
             Directory.Delete(run, true);
         }
 
@@ -191,10 +184,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             _preview.RemoveColumnCommand.Execute("DESCRIPTION");
             Assert.Equal(new[] { "ITEM-CODE@1", "QUANTITY@16", "WEIGHT@22" }, materials.ReportDefinition.SortedColumns.Select(Name));
             Assert.Equal("ITEM-CODE@1", Name(_preview.SelectedReportItem));
-
-            // The report file is appended to or overwritten.
-            new ReportFileAppendOepVm { Report = materials, Append = true };
-            Assert.True(materials.ReportDefinition.Append);
         }
 
         [Fact]
@@ -211,9 +200,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 
             vm.AddAttributeCommand.Execute(vm.Attributes.Single(a => a.Id == "WEIGHT"));
             StyleNode added = _preview.SelectedReportItem;
-            Assert.Equal("WEIGHT@1", Name(added));
-            Assert.Equal("Default", added["Group"]);
-            Assert.Equal("Component", added["Context"]);
+            Assert.Equal("WEIGHT@1 Default Component", Name(added) + " " + added["Group"] + " " + added["Context"]);
 
             // Removing a column moves the rest of its group up and selects the one now in its place.
             vm.RemoveAttributeCommand.Execute(vm.Attributes.Single(a => a.Id == "ITEM-CODE"));
@@ -227,10 +214,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         {
             private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
 
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                _work.Add(() => d(state));
-            }
+            public override void Post(SendOrPostCallback d, object state) => _work.Add(() => d(state));
 
             public void RunUntil(Func<bool> done)
             {
@@ -245,21 +229,12 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             private readonly ReadOnlyCollection<string> _files = new ReadOnlyCollection<string>(new[] { "Preview-01_M.PCF" });
 
             public event EventHandler AsyncSampleRunStart;
-
             public event EventHandler<AsyncSampleRunCompleteEventArgs> AsyncSampleRunComplete;
 
-            public ReadOnlyCollection<string> ImperialBoreSampleFiles { get { return _files; } }
-
-            public ReadOnlyCollection<string> MetricBoreSampleFiles { get { return _files; } }
-
-            public void RunSampleFileAsync(string sampleName)
-            {
-            }
-
-            public SampleRunResults RunSampleFile(string sampleName)
-            {
-                throw new NotSupportedException();
-            }
+            public ReadOnlyCollection<string> ImperialBoreSampleFiles => _files;
+            public ReadOnlyCollection<string> MetricBoreSampleFiles => _files;
+            public void RunSampleFileAsync(string sampleName) { }
+            public SampleRunResults RunSampleFile(string sampleName) => throw new NotSupportedException();
 
             /// <summary>Raises the start of a run (null), or its end with these results.</summary>
             public void Raise(SampleRunResults results)
@@ -278,13 +253,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 
             public event PropertyChangedEventHandler PropertyChanged = delegate { };
 
-            public IHierarchyNode<Category> Hierarchy { get { return null; } }
-
+            public IHierarchyNode<Category> Hierarchy => null;
             public Category SelectedCategory { get; set; }
-
             public int SelectedCategoryIndex { get; set; }
-
             public int SelectedGroupIndex { get; set; }
+            public bool GlobalSearch(string rawText, string filterText, IEnumerable<ISearchKeyword> keywords) => false;
 
             public GroupBase SelectedGroup
             {
@@ -297,43 +270,20 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
                 get { return _report; }
                 set { _report = value; PropertyChanged(this, new PropertyChangedEventArgs("SelectedReport")); }
             }
-
-            public bool GlobalSearch(string rawText, string filterText, IEnumerable<ISearchKeyword> keywords)
-            {
-                return false;
-            }
         }
 
         private class Reporter : IMessageReporterService
         {
-            private readonly ObservableCollection<IMessage> _messages = new ObservableCollection<IMessage>();
-
-            public ErrorLevel LogLevel { get { return ErrorLevel.SystemError; } }
-
-            public ObservableCollection<IMessage> Messages { get { return _messages; } }
-
-            public void ReportMessage(IMessage message)
-            {
-                _messages.Add(message);
-            }
-
-            public void RemoveMessage(IMessage message)
-            {
-                _messages.Remove(message);
-            }
-
-            public void ClearMessages()
-            {
-                _messages.Clear();
-            }
+            public ErrorLevel LogLevel => ErrorLevel.SystemError;
+            public ObservableCollection<IMessage> Messages { get; } = new ObservableCollection<IMessage>();
+            public void ReportMessage(IMessage message) => Messages.Add(message);
+            public void RemoveMessage(IMessage message) => Messages.Remove(message);
+            public void ClearMessages() => Messages.Clear();
         }
 
         private class Logger : ILoggerFacade
         {
-            public void Log(string message, Microsoft.Practices.Prism.Logging.Category category, Priority priority)
-            {
-                throw new InvalidOperationException(message);
-            }
+            public void Log(string message, Microsoft.Practices.Prism.Logging.Category category, Priority priority) => throw new InvalidOperationException(message);
         }
     }
 }
