@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,7 +9,6 @@ using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
-using Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling;
 using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
@@ -74,21 +72,15 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Equal(ErrorLevel.UserError, _reporter.Messages[1].Level);
             Assert.Contains("no match", _reporter.Messages[0].Information);
             Assert.Equal("//Category[@Identifier='9']", _reporter.Messages[1].Information);
-        }
 
-        [Fact]
-        public void MissingLocalizationFileIsAUserError()
-        {
             string missing = Path.Combine(_dir, "none.xml");
-
-            NavigationHierarchy.ApplyLocalization(XDocument.Parse(Hierarchy), missing, _reporter);
-
-            Assert.Equal(ErrorLevel.UserError, _reporter.Messages.Single().Level);
-            Assert.Contains(missing, _reporter.Messages.Single().Text);
+            NavigationHierarchy.ApplyLocalization(doc, missing, _reporter);
+            Assert.Equal(ErrorLevel.UserError, _reporter.Messages[2].Level);
+            Assert.Contains(missing, _reporter.Messages[2].Text);
         }
 
         [Fact]
-        public void CustomizationTransformsTheHierarchy()
+        public void CustomizationTransformsTheHierarchyOrReportsWhyNot()
         {
             string xsl = Write("custom.xsl",
                 "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>" +
@@ -99,21 +91,17 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 
             Assert.Equal(new[] { "Company" }, result.Root.Elements("Category").Select(e => (string)e.Attribute("DisplayName")));
             Assert.Empty(_reporter.Messages);
-        }
 
-        [Fact]
-        public void MissingOrBrokenCustomizationIsASystemErrorAndKeepsTheHierarchy()
-        {
+            // A missing or broken one is a system error and keeps the hierarchy.
             XDocument doc = XDocument.Parse(Hierarchy);
             string missing = Path.Combine(_dir, "none.xsl");
             string broken = Write("broken.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:bogus/>");
 
             Assert.Same(doc, NavigationHierarchy.ApplyCustomization(doc, missing, _reporter));
             Assert.Same(doc, NavigationHierarchy.ApplyCustomization(doc, broken, _reporter));
-
-            Assert.Equal(2, _reporter.Messages.Count);
             Assert.All(_reporter.Messages, m => Assert.Equal(ErrorLevel.SystemError, m.Level));
             Assert.Contains(missing, _reporter.Messages[0].Text);
+            Assert.Equal(2, _reporter.Messages.Count);
         }
 
         [Fact]
@@ -140,11 +128,17 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         }
 
         [Fact]
-        public void IConfigureKeywordMatchesOptionIds()
+        public void IConfigureKeywordTakesTheTextAfterItAndMatchesOptionIds()
         {
             var keyword = new IConfigureSearchKeyword();
+            var notified = new List<string>();
+            keyword.PropertyChanged += (s, e) => notified.Add(e.PropertyName);
 
-            Assert.True(keyword.ParseText("IC:", "controls.out"));
+            Assert.False(keyword.ParseText("at:", "controls.out"));
+            Assert.True(keyword.ParseText(" IC: ", " controls.out "));
+
+            Assert.Equal(new[] { "FilterText" }, notified);
+            Assert.Equal("ic: controls.out", keyword.SearchText);
             Assert.True(keyword.IsMatch(new Option("Drawing.Controls.OutputFormat", "Output format", null, null)));
             Assert.False(keyword.IsMatch(new Option("Drawing.Layers.Prefix", "Layer prefix", null, null)));
             Assert.False(keyword.IsMatch("Drawing.Controls.OutputFormat"));
@@ -200,10 +194,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.DoesNotContain("OutputFormat", fragment);
         }
 
-        private IStyleModel LoadModel(string content)
+        private static IStyleModel LoadModel(string content)
         {
-            string path = Write("style.xml", "<Style Name='Test' Version='2'>" + content + "</Style>");
-            return StyleModelFactory.FromStyle(new Style(path), path);
+            return SampleStyleFiles.Model("<Style Name='Test' Version='2'>" + content + "</Style>");
         }
 
         private string Write(string name, string text)
@@ -219,31 +212,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             public object Parent { get; set; }
 
             public string DisplayName { get; set; }
-        }
-
-        private class Reporter : IMessageReporterService
-        {
-            public ErrorLevel LogLevel
-            {
-                get { return ErrorLevel.SystemError | ErrorLevel.UserError; }
-            }
-
-            public ObservableCollection<IMessage> Messages { get; } = new ObservableCollection<IMessage>();
-
-            public void ReportMessage(IMessage message)
-            {
-                Messages.Add(message);
-            }
-
-            public void RemoveMessage(IMessage message)
-            {
-                Messages.Remove(message);
-            }
-
-            public void ClearMessages()
-            {
-                Messages.Clear();
-            }
         }
     }
 }

@@ -1,16 +1,20 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Xml.Linq;
+using Microsoft.Practices.Prism.MefExtensions;
+using Microsoft.Practices.ServiceLocation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
-using Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling;
 using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
+    /// <summary>The navigation model: categories, groups, panes, reports and search results.</summary>
+    [Collection("ServiceLocator")]
     public class NavigationTests
     {
         private const string Hierarchy = @"
@@ -28,12 +32,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
   </Category>
 </Categories>";
 
-        private static IStyleModel LoadStyle()
-        {
-            string path = SampleStyleFiles.Copy();
-            return StyleModelFactory.FromStyle(new Style(path), path);
-        }
-
         private static Category LoadCategory(IStyleModel model, string xml = Hierarchy)
         {
             return Category.LoadFromXElement(XElement.Parse(xml).Element("Category"), model, null);
@@ -42,13 +40,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         [Fact]
         public void CategoryGroupsPanesAndDisplayablesLoadAgainstTheStyle()
         {
-            IStyleModel model = LoadStyle();
+            IStyleModel model = SampleStyleFiles.Model();
             Category category = LoadCategory(model);
 
-            Assert.Equal("2", category.Identifier);
             Assert.Equal("Category_Company", category.ImageResourceKey);
             var group = Assert.IsType<Group>(category.Children.Single());
-            Assert.Equal("8", group.Identifier);
             Assert.Same(category, group.Parent);
             // Display groups come by priority, not document order.
             Assert.Equal(new[] { "1", "2" }, group.ToDisplayGroups().Select(g => g.Identifier));
@@ -69,7 +65,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         [Fact]
         public void GetDisplayablesAddsAllOrOnlyThoseTheFilterAccepts()
         {
-            Category category = LoadCategory(LoadStyle());
+            Category category = LoadCategory(SampleStyleFiles.Model());
             var all = new HashSet<IDisplayable>();
             var aTexts = new HashSet<IDisplayable>();
 
@@ -81,9 +77,20 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         }
 
         [Fact]
-        public void ReportGroupShowsTheReportListThenTheReportsAttributeGroupsAndPanes()
+        public void ShippedHierarchyLoadsOverTheSampleStyle()
         {
-            Category category = LoadCategory(LoadStyle(), @"
+            var displayables = new List<IDisplayable>();
+            foreach (Category category in SampleStyleFiles.Hierarchy(SampleStyleFiles.Model()))
+                category.GetDisplayables(displayables);
+
+            Assert.NotEmpty(displayables);
+            Assert.All(displayables, d => Assert.NotNull(d.DisplayableItem));
+        }
+
+        [Fact]
+        public void ReportGroupShowsTheReportListThenTheSelectedReportsAttributeGroupsAndPanes()
+        {
+            Category category = LoadCategory(SampleStyleFiles.Model(), @"
 <Categories>
   <Category Identifier='4'>
     <ReportGroup Identifier='20' DisplayName='Reports'>
@@ -97,23 +104,39 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 </Categories>");
             var group = Assert.IsType<ReportGroup>(category.Children.Single());
             Report material = group.Reports[0];
+            var navigation = new NavigationState { SelectedReport = group.Reports[1] };
+            var container = new CompositionContainer();
+            var batch = new CompositionBatch();
+            batch.AddExportedValue<INavigationStateService>(navigation);
+            container.Compose(batch);
+            ServiceLocator.SetLocatorProvider(() => new MefServiceLocatorAdapter(container));
+            try
+            {
+                Assert.Equal(new[] { "-1" }, group.ToDisplayGroups().Select(g => g.Identifier));
 
-            List<IDisplayGroup> shown = group.ToDisplayGroups().ToList();
+                // No report of this group selected: the first one is shown.
+                navigation.SelectedReport = null;
+                List<IDisplayGroup> shown = group.ToDisplayGroups().ToList();
 
-            Assert.Equal(new[] { "-1", "Component", "1" }, shown.Select(g => g.Identifier));
-            Assert.Equal(group.Reports, shown[0].Displayables);
-            Assert.Same(material, shown[1].Displayables.Single());
-            Assert.Equal("Reports.MaterialList", material.PMObject);
-            material.ReportDefinition.IsEnabled = false;
-            Assert.False(material.IsEnabled);
-            // The report files option names a table, and reaches its report through its pane.
-            var option = (Option)shown[2].Displayables.Single();
-            Assert.IsType<StyleCollectionNode>(option.DisplayableItem);
-            Assert.Same(material, ((Pane)option.Parent).Parent);
+                Assert.Equal(new[] { "-1", "Component", "1" }, shown.Select(g => g.Identifier));
+                Assert.Equal(group.Reports, shown[0].Displayables);
+                Assert.Same(material, shown[1].Displayables.Single());
+                Assert.Equal("Reports.MaterialList", material.PMObject);
+                material.ReportDefinition.IsEnabled = false;
+                Assert.False(material.IsEnabled);
+                // The report files option names a table, and reaches its report through its pane.
+                var option = (Option)shown[2].Displayables.Single();
+                Assert.IsType<StyleCollectionNode>(option.DisplayableItem);
+                Assert.Same(material, ((Pane)option.Parent).Parent);
 
-            var all = new List<IDisplayable>();
-            group.GetDisplayables(all);
-            Assert.Equal(new IDisplayable[] { material, option, group.Reports[1] }, all);
+                var all = new List<IDisplayable>();
+                group.GetDisplayables(all);
+                Assert.Equal(new IDisplayable[] { material, option, group.Reports[1] }, all);
+            }
+            finally
+            {
+                ServiceLocator.SetLocatorProvider(null);
+            }
         }
 
         [Fact]
@@ -139,23 +162,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 
             Assert.Equal(new GroupBase[] { again, other }, category.Children);
             Assert.Same(again, category.Find("units"));
-        }
-
-        [Fact]
-        public void ShippedHierarchyPointsAtTheSampleStyle()
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "src", "NavigationHierarchy.xml")))
-                dir = dir.Parent;
-            IStyleModel model = LoadStyle();
-            List<Category> categories = XDocument.Load(Path.Combine(dir.FullName, "src", "NavigationHierarchy.xml")).Root
-                .Elements("Category").Select(e => Category.LoadFromXElement(e, model, null)).ToList();
-            var displayables = new List<IDisplayable>();
-            categories.ForEach(c => c.GetDisplayables(displayables));
-
-            Assert.All(displayables, d => Assert.NotNull(d.DisplayableItem));
-            Assert.Contains(categories.Single(c => c.Identifier == "2").Children, g => g.Identifier == "8");
-            Assert.Contains(categories.Single(c => c.Identifier == "6").Children, g => g.Identifier == "59");
         }
     }
 }

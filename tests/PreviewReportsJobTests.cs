@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -16,13 +14,10 @@ using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
-using Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.MefExtensions;
 using Microsoft.Practices.ServiceLocation;
-using Category = Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Category;
 using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
@@ -40,14 +35,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 
         public PreviewReportsJobTests()
         {
-            string path = SampleStyleFiles.Copy();
-            _styles.Current = StyleModelFactory.FromStyle(new Style(path), path);
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "src", "NavigationHierarchy.xml")))
-                dir = dir.Parent;
-            XElement category = XDocument.Load(Path.Combine(dir.FullName, "src", "NavigationHierarchy.xml")).Root
-                .Elements("Category").Single(e => (string)e.Attribute("Identifier") == "4");
-            _reports = Category.LoadFromXElement(category, _styles.Current, null).Children.OfType<ReportGroup>().Single();
+            _styles.Current = SampleStyleFiles.Model();
+            _reports = SampleStyleFiles.Hierarchy(_styles.Current).SelectMany(c => c.Children).OfType<ReportGroup>().Single();
             _preview = new ReportPreviewViewModel(_styles, _runs, null, _navigation, _reporter);
 
             var container = new CompositionContainer();
@@ -169,6 +158,12 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             tabs.DisableReportCommand.Execute(cutPipe);
             Assert.DoesNotContain(cutPipe, tabs.EnabledReports);
 
+            // The append option: the style had no report file of this type, one is added for it.
+            new ReportFileAppendOepVm { Report = cutPipe }.Append = true;
+            StyleNode file = _styles.Current.GetStyleCollection(ReportDefinition.ReportFilesPath).Last();
+            Assert.Equal("CUT-PIPE-REPORT", file["FileType"]);
+            Assert.True(new ReportDefinition(_styles.Current, "CutPipeReport").Append);
+
             // The material list's component columns: a ticked attribute becomes the last column and is selected.
             _navigation.SelectedReport = materials;
             IDisplayGroup component = materials.Attributes.Single(a => a.Context == "Component");
@@ -194,9 +189,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             IDisplayGroup component = neutral.Attributes.Single(a => a.Context == "Component");
             var vm = new NeutralFileReportAttributesGepVm(_styles, new Logger()) { Group = component };
 
-            // Component properties, and the attributes of the reported component types (hidden ones left out).
+            // Component properties, and the attributes of the reported component types (hidden ones left out), sorted by name.
             Assert.Equal(new[] { "ANGLE", "ITEM-CODE", "PIPE-LENGTH", "RATING", "SKEY", "VALVE-OPERATOR", "WEIGHT" },
-                vm.Attributes.Select(a => a.Id).OrderBy(n => n));
+                vm.Attributes.Select(a => a.Id));
 
             vm.AddAttributeCommand.Execute(vm.Attributes.Single(a => a.Id == "WEIGHT"));
             StyleNode added = _preview.SelectedReportItem;
@@ -244,41 +239,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
                 else
                     AsyncSampleRunComplete(this, new AsyncSampleRunCompleteEventArgs(results));
             }
-        }
-
-        private class NavigationState : INavigationStateService
-        {
-            private GroupBase _group;
-            private Report _report;
-
-            public event PropertyChangedEventHandler PropertyChanged = delegate { };
-
-            public IHierarchyNode<Category> Hierarchy => null;
-            public Category SelectedCategory { get; set; }
-            public int SelectedCategoryIndex { get; set; }
-            public int SelectedGroupIndex { get; set; }
-            public bool GlobalSearch(string rawText, string filterText, IEnumerable<ISearchKeyword> keywords) => false;
-
-            public GroupBase SelectedGroup
-            {
-                get { return _group; }
-                set { _group = value; PropertyChanged(this, new PropertyChangedEventArgs("SelectedGroup")); }
-            }
-
-            public Report SelectedReport
-            {
-                get { return _report; }
-                set { _report = value; PropertyChanged(this, new PropertyChangedEventArgs("SelectedReport")); }
-            }
-        }
-
-        private class Reporter : IMessageReporterService
-        {
-            public ErrorLevel LogLevel => ErrorLevel.SystemError;
-            public ObservableCollection<IMessage> Messages { get; } = new ObservableCollection<IMessage>();
-            public void ReportMessage(IMessage message) => Messages.Add(message);
-            public void RemoveMessage(IMessage message) => Messages.Remove(message);
-            public void ClearMessages() => Messages.Clear();
         }
 
         private class Logger : ILoggerFacade

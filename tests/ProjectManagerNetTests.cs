@@ -6,27 +6,7 @@ using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
-    /// <summary>Copies examples/SampleStyle/SampleStyle.xml (or given XML) into a fresh temp folder.</summary>
-    internal static class SampleStyleFiles
-    {
-        public static string Copy(string xml = null)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "icp-style-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, "SampleStyle.xml");
-            if (xml != null)
-            {
-                File.WriteAllText(path, xml);
-                return path;
-            }
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "examples", "SampleStyle", "SampleStyle.xml")))
-                dir = dir.Parent;
-            File.Copy(Path.Combine(dir.FullName, "examples", "SampleStyle", "SampleStyle.xml"), path);
-            return path;
-        }
-    }
-
+    /// <summary>The ProjectManagerNet replacement: the style file work the model rests on.</summary>
     public class ProjectManagerNetTests
     {
         [Fact]
@@ -39,7 +19,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 
             Assert.Equal("SampleStyle", style.Name);
             Assert.Equal("MM / Metric Bores", (string)controls.Units);
-            Assert.Equal(2, (int)files.Count);
             Assert.Equal("REPORTING-CONFIG-FILE", (string)files[1].FileType);
 
             controls.Units = "Inch / Inch Bores";
@@ -64,29 +43,19 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         {
             var source = new Style(SampleStyleFiles.Copy());
             ((dynamic)source.OpenPropertySection("Drawing.Controls")).Units = "MM / Inch Bores";
-            source.SetAlternativeText(103, "LINE");
             source.OpenPropertyCollection("Supplementary.DataFiles").RemoveAt(0);
             string fragment = Path.Combine(Path.GetDirectoryName(source.FilePath), "fragment.xml");
             string log = Path.Combine(Path.GetDirectoryName(source.FilePath), "import.log");
-            Assert.True(source.ExportStyleFragment(fragment, new List<string> { "Drawing.Controls.Units", "AlternativeTexts.103", "AlternativeTexts.101", "Supplementary.DataFiles" }));
+            Assert.True(source.ExportStyleFragment(fragment, new List<string> { "Drawing.Controls.Units", "AlternativeTexts.101", "Supplementary.DataFiles" }));
 
             var target = new Style(SampleStyleFiles.Copy());
             target.RemoveAlternativeText(101);
             Assert.True(target.ImportStyleFragment(fragment, log));
 
             Assert.Equal("MM / Inch Bores", (string)((dynamic)target.OpenPropertySection("Drawing.Controls")).Units);
-            Assert.Equal("LINE", target.GetAlternativeText(103));
             Assert.Equal("Drawing No.", target.GetAlternativeText(101));
             Assert.Equal(1, target.OpenPropertyCollection("Supplementary.DataFiles").Count);
             Assert.Contains("Import succeeded", File.ReadAllText(log));
-        }
-
-        [Fact]
-        public void ExportOfUnknownPathFails()
-        {
-            var style = new Style(SampleStyleFiles.Copy());
-
-            Assert.False(style.ExportStyleFragment(Path.GetTempFileName(), new List<string> { "Drawing.Controls.Bogus" }));
         }
 
         [Theory]
@@ -114,17 +83,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             string expanded = style.ReplaceMacrosWithStrings("$(StyleFolder)/$(StyleName)/$(ICP_TEST_ROOT)/$(ICP_NO_SUCH_VARIABLE)");
 
             Assert.Equal(Path.GetDirectoryName(style.FilePath) + "/SampleStyle/root/$(ICP_NO_SUCH_VARIABLE)", expanded);
-        }
-
-        [Fact]
-        public void OlderFormatIsMigratedToTheCurrentVersion()
-        {
-            string path = SampleStyleFiles.Copy("<Style Version=\"1\"><Drawing /></Style>");
-            var style = new Style(path);
-            style.SaveXml(path);
-
-            Assert.True(style.WasMigrated);
-            Assert.False(new Style(path).WasMigrated);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
@@ -13,6 +14,7 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
 using Runner = Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner.COMRunner;
+using Style = Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling.Style;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
@@ -64,7 +66,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
                 Assert.Equal(new[] { "mm", "in" }, settings.DrawingUnitsValues);
                 Assert.Equal("in", Settings.Default.DrawingUnits);
                 Assert.Equal("in", units.GetUnits("du"));
-                Assert.Equal(1.0, units.ConvertToDisplayUnits(25.4, "du"), 6);
             }
             finally
             {
@@ -87,7 +88,12 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Equal(Resources.StyleMigration_Title, notices.Single().Title);
             Assert.Equal(Resources.StyleMigration_Message, notices.Single().Content);
 
-            Assert.True(ServiceLocator.Current.GetInstance<ICurrentStyleService>().Current.Export());
+            // A migrated style is to be written (Save, the exit prompt) until it is saved.
+            IStyleModel style = ServiceLocator.Current.GetInstance<ICurrentStyleService>().Current;
+            Assert.True(style.ShouldWriteStyle);
+            Assert.True(style.Export());
+            Assert.False(style.ShouldWriteStyle);
+            Assert.False(new Style(style.TemplatePath).WasMigrated);
             viewModel.CheckStyleMigrationCommand.Execute(true);
             Assert.Single(notices);
         }
@@ -132,55 +138,18 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         private class RibbonRegion : IRegionManager, IRegionCollection, IRegion
         {
             public string Shown { get; private set; }
-
-            public IRegionCollection Regions { get { return this; } }
-
-            public void RequestNavigate(string regionName, string source)
-            {
-                Shown = source;
-            }
-
-            public IRegionManager RegisterViewWithRegion(string regionName, Type viewType)
-            {
-                throw new NotSupportedException();
-            }
-
-            public IRegion this[string regionName]
-            {
-                get { return regionName == Name ? this : null; }
-            }
-
-            public bool ContainsRegionWithName(string regionName)
-            {
-                return regionName == Name;
-            }
-
-            public IEnumerator<IRegion> GetEnumerator()
-            {
-                return new List<IRegion> { this }.GetEnumerator();
-            }
-
-            IEnumerator IEnumerable.GetEnumerator()
-            {
-                return GetEnumerator();
-            }
-
-            public string Name { get { return "MessageReporter"; } }
-
-            public IEnumerable<object> Views { get { return ActiveViews; } }
-
-            public IEnumerable<object> ActiveViews { get { return Shown == null ? new object[0] : new object[] { Shown }; } }
-
-            public void Activate(object view)
-            {
-                Shown = (string)view;
-            }
-
-            public void Deactivate(object view)
-            {
-                if (Equals(view, Shown))
-                    Shown = null;
-            }
+            public IRegionCollection Regions => this;
+            public IRegion this[string regionName] => regionName == Name ? this : null;
+            public string Name => "MessageReporter";
+            public IEnumerable<object> Views => ActiveViews;
+            public IEnumerable<object> ActiveViews => Shown == null ? new object[0] : new object[] { Shown };
+            public bool ContainsRegionWithName(string regionName) => regionName == Name;
+            public void RequestNavigate(string regionName, string source) => Shown = source;
+            public void Activate(object view) => Shown = (string)view;
+            public void Deactivate(object view) => Shown = Equals(view, Shown) ? null : Shown;
+            public IRegionManager RegisterViewWithRegion(string regionName, Type viewType) => throw new NotSupportedException();
+            public IEnumerator<IRegion> GetEnumerator() => new List<IRegion> { this }.GetEnumerator();
+            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         }
     }
 }

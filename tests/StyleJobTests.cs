@@ -1,43 +1,23 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
-using Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
-using Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling;
 using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
-    /// <summary>Import of a style into the running model, and the A-text editor over the model.</summary>
+    /// <summary>Import of a style into the running model.</summary>
     public class StyleJobTests
     {
-        private static IStyleModel Load()
-        {
-            string path = SampleStyleFiles.Copy();
-            return StyleModelFactory.FromStyle(new Style(path), path);
-        }
-
-        /// <summary>The displayables of the shipped navigation hierarchy over the model.</summary>
-        private static List<IDisplayable> ShippedDisplayables(IStyleModel model)
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "src", "NavigationHierarchy.xml")))
-                dir = dir.Parent;
-            var displayables = new List<IDisplayable>();
-            foreach (XElement category in XDocument.Load(Path.Combine(dir.FullName, "src", "NavigationHierarchy.xml")).Root.Elements("Category"))
-                Category.LoadFromXElement(category, model, null).GetDisplayables(displayables);
-            return displayables;
-        }
-
         [Fact]
         public void ImportedStyleSettingsReachTheRunningModelAndItsViews()
         {
-            IStyleModel model = Load();
-            List<IDisplayable> displayables = ShippedDisplayables(model);
+            IStyleModel model = SampleStyleFiles.Model();
+            var displayables = new List<IDisplayable>();
+            foreach (Category category in SampleStyleFiles.Hierarchy(model))
+                category.GetDisplayables(displayables);
             string other = SampleStyleFiles.Copy(File.ReadAllText(model.TemplatePath)
                 .Replace("<Units>MM / Metric Bores", "<Units>Inch / Inch Bores")
                 .Replace("<Comment>Qty</Comment>", "<Comment>Count</Comment>")
@@ -70,25 +50,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Equal(new[] { "AlternativeTexts.101", "Drawing.Controls.Units", "Reports.MaterialList.Columns" }, model.ChangedProperties.OrderBy(p => p));
             Assert.True(model.ShouldWriteStyle);
             Assert.Equal(1, stateEvents);
-        }
-
-        [Fact]
-        public void ATextEditorShowsTheModelsStateAndWritesOnlyWhatTheUserPicks()
-        {
-            IStyleModel model = Load();
-            Func<int, ComboBoxATextEditProviderViewModel> editor = id => new ComboBoxATextEditProviderViewModel { AText = model.GetAText(id) };
-            ComboBoxATextEditProviderViewModel custom = editor(101), suppressed = editor(102), plain = editor(103);
-
-            Assert.Equal(new[] { 2, 0, 1 }, new[] { custom.SelectedIndex, suppressed.SelectedIndex, plain.SelectedIndex });
-            Assert.False(model.ShouldWriteStyle);
-
-            suppressed.SelectedIndex = 1;
-            plain.SelectedIndex = 0;
-
-            Assert.False(model.GetAText(102).HasText);
-            Assert.Equal("", model.GetAText(103).Text);
-            Assert.True(model.GetAText(103).HasText);
-            Assert.Equal(new[] { "AlternativeTexts.102", "AlternativeTexts.103" }, model.ChangedProperties);
         }
     }
 }

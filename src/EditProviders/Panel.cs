@@ -421,12 +421,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <returns>An enumerable collection of attributes.</returns>
         private System.Collections.Generic.IEnumerable<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> ReadPodProperties(System.Xml.XmlDocument systemPODXml, string context) {
             System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> retVal = new System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>();
-            // This XPath uses Group.Identifier, not the context parameter. Both are the same only
-            // when GenerateAttributes passes the identifier as the context. The identifier is
-            // upper-cased and trimmed to form the element name, so an identifier that is not a
-            // valid XML name makes SelectNodes throw. That exception is caught and logged by the
-            // caller.
-            System.Xml.XmlNodeList propertySets = systemPODXml.SelectNodes(XPATH_CONTEXT_PROPERTIES_1 + Group.Identifier.ToUpperInvariant().Trim() + XPATH_CONTEXT_PROPERTIES_2);
+            // The context is upper-cased and trimmed to form the element name, so a context that
+            // is not a valid XML name makes SelectNodes throw. That exception is caught and logged
+            // by the caller.
+            System.Xml.XmlNodeList propertySets = systemPODXml.SelectNodes(XPATH_CONTEXT_PROPERTIES_1 + context.ToUpperInvariant().Trim() + XPATH_CONTEXT_PROPERTIES_2);
             System.Xml.XmlNode att;
             foreach (System.Xml.XmlNode attributeSetEntry in propertySets) {
                 att = attributeSetEntry.Attributes.GetNamedItem(XML_ATT_VISIBLE);

@@ -69,7 +69,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
         private int _searchCount;
 
         public SearchResultsCategory(string displayName, StyleRoot parent)
-            : base(SearchResultsIdentifier, displayName, null, parent)
+            : base(SearchResultsIdentifier, displayName, string.Empty, parent)
         {
         }
 
