@@ -65,7 +65,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             // view is navigated to.
             _resourceManager.Initialize();
             _resourceManager.SetCurrentTheme("Glacier");
-            Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<SharedComponents.IUnitsService>().DisplayUnits = Properties.Settings.Default.DrawingUnits;
             RegisterViewsWithRegions();
         }
 

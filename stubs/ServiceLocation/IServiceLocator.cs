@@ -1,6 +1,5 @@
 // Stand-in for CommonServiceLocator 1.x (Microsoft.Practices.ServiceLocation.IServiceLocator): written from this project's callers.
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.Practices.ServiceLocation
 {
@@ -14,12 +13,8 @@ namespace Microsoft.Practices.ServiceLocation
 
         object GetInstance(Type serviceType, string key);
 
-        IEnumerable<object> GetAllInstances(Type serviceType);
-
         TService GetInstance<TService>();
 
         TService GetInstance<TService>(string key);
-
-        IEnumerable<TService> GetAllInstances<TService>();
     }
 }

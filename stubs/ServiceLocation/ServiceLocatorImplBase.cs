@@ -1,15 +1,12 @@
 // Stand-in for CommonServiceLocator 1.x (Microsoft.Practices.ServiceLocation.ServiceLocatorImplBase): written from this project's callers.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 
 namespace Microsoft.Practices.ServiceLocation
 {
     /// <summary>
-    /// Base for locators: every public overload goes through <see cref="DoGetInstance"/> or
-    /// <see cref="DoGetAllInstances"/>, and any failure there comes out as an
-    /// <see cref="ActivationException"/>.
+    /// Base for locators: every public overload goes through <see cref="DoGetInstance"/>, and any
+    /// failure there comes out as an <see cref="ActivationException"/>.
     /// </summary>
     public abstract class ServiceLocatorImplBase : IServiceLocator
     {
@@ -39,22 +36,6 @@ namespace Microsoft.Practices.ServiceLocation
             }
         }
 
-        public virtual IEnumerable<object> GetAllInstances(Type serviceType)
-        {
-            try
-            {
-                return DoGetAllInstances(serviceType).ToList();
-            }
-            catch (ActivationException)
-            {
-                throw;
-            }
-            catch (Exception ex)
-            {
-                throw new ActivationException(FormatActivationExceptionMessage(ex, serviceType, null), ex);
-            }
-        }
-
         public virtual TService GetInstance<TService>()
         {
             return (TService)GetInstance(typeof(TService), null);
@@ -65,15 +46,8 @@ namespace Microsoft.Practices.ServiceLocation
             return (TService)GetInstance(typeof(TService), key);
         }
 
-        public virtual IEnumerable<TService> GetAllInstances<TService>()
-        {
-            return GetAllInstances(typeof(TService)).Cast<TService>();
-        }
-
         /// <summary>Returns the one instance for the type and key (key may be null).</summary>
         protected abstract object DoGetInstance(Type serviceType, string key);
-
-        protected abstract IEnumerable<object> DoGetAllInstances(Type serviceType);
 
         protected virtual string FormatActivationExceptionMessage(Exception actualException, Type serviceType, string key)
         {

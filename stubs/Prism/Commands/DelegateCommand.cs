@@ -20,16 +20,6 @@ namespace Microsoft.Practices.Prism.Commands
                 throw new ArgumentNullException("executeMethod", "Neither the executeMethod nor the canExecuteMethod delegates can be null.");
             }
         }
-
-        public void Execute()
-        {
-            Execute(null);
-        }
-
-        public bool CanExecute()
-        {
-            return CanExecute(null);
-        }
     }
 
     /// <summary>
@@ -56,16 +46,6 @@ namespace Microsoft.Practices.Prism.Commands
             {
                 throw new InvalidCastException("T for DelegateCommand<T> is not an object nor Nullable.");
             }
-        }
-
-        public void Execute(T parameter)
-        {
-            base.Execute(parameter);
-        }
-
-        public bool CanExecute(T parameter)
-        {
-            return base.CanExecute(parameter);
         }
     }
 }

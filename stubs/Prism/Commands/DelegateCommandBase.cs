@@ -15,11 +15,6 @@ namespace Microsoft.Practices.Prism.Commands
 
         protected DelegateCommandBase(Action<object> executeMethod, Func<object, bool> canExecuteMethod)
         {
-            if (executeMethod == null || canExecuteMethod == null)
-            {
-                throw new ArgumentNullException("executeMethod", "Neither the executeMethod nor the canExecuteMethod delegates can be null.");
-            }
-
             _executeMethod = executeMethod;
             _canExecuteMethod = canExecuteMethod;
         }
@@ -42,20 +37,10 @@ namespace Microsoft.Practices.Prism.Commands
 
         bool ICommand.CanExecute(object parameter)
         {
-            return CanExecute(parameter);
-        }
-
-        void ICommand.Execute(object parameter)
-        {
-            Execute(parameter);
-        }
-
-        protected bool CanExecute(object parameter)
-        {
             return _canExecuteMethod(parameter);
         }
 
-        protected void Execute(object parameter)
+        void ICommand.Execute(object parameter)
         {
             _executeMethod(parameter);
         }

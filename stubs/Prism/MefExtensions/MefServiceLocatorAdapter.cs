@@ -39,10 +39,5 @@ namespace Microsoft.Practices.Prism.MefExtensions
             string reason = exports.Count == 0 ? "Export not found" : "More than one export matches";
             throw new ActivationException(FormatActivationExceptionMessage(new CompositionException(reason), serviceType, key));
         }
-
-        protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
-        {
-            return _container.GetExports(serviceType, null, null).Select(e => e.Value).ToList();
-        }
     }
 }

@@ -71,12 +71,6 @@ namespace Pelrenor.PersonalISOGEN.ProjectManagerNet.Configuration
             get { return _properties.Values; }
         }
 
-        /// <summary>The described A-texts.</summary>
-        public IEnumerable<StyleConfigurationAText> ATexts
-        {
-            get { return _aTexts.Values; }
-        }
-
         /// <summary>The property at this path (no indices), or null.</summary>
         public StyleConfigurationProperty GetProperty(string path)
         {

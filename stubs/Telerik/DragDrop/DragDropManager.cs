@@ -7,15 +7,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using System.Windows.Media;
 
 namespace Telerik.Windows.DragDrop
 {
     /// <summary>
     /// Drag and drop through WPF's DragDrop. Pressing the left button on an element marked with
-    /// <c>AllowDrag</c> (or <c>AllowCapturedDrag</c>, which also works while another element holds
-    /// the mouse capture) and moving past the system drag distance raises DragInitialize from that
-    /// element; when a handler sets its Data, the drag runs with a DragVisual beside the cursor.
+    /// <c>AllowCapturedDrag</c> (also while another element holds the mouse capture) and moving past
+    /// the system drag distance raises DragInitialize from that element; when a handler sets its
+    /// Data, the drag runs with a DragVisual beside the cursor.
     /// DragEnter, DragOver, DragLeave, Drop and GiveFeedback are WPF's events, handed to the
     /// handlers with Telerik-style arguments (drop targets need AllowDrop).
     /// </summary>
@@ -23,9 +22,6 @@ namespace Telerik.Windows.DragDrop
     {
         public static readonly RoutedEvent DragInitializeEvent = EventManager.RegisterRoutedEvent(
             "DragInitialize", RoutingStrategy.Bubble, typeof(DragInitializeEventHandler), typeof(DragDropManager));
-
-        public static readonly DependencyProperty AllowDragProperty = DependencyProperty.RegisterAttached(
-            "AllowDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDragChanged));
 
         public static readonly DependencyProperty AllowCapturedDragProperty = DependencyProperty.RegisterAttached(
             "AllowCapturedDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDragChanged));
@@ -37,16 +33,6 @@ namespace Telerik.Windows.DragDrop
         /// <summary>The element the left button went down on, and where, until a drag starts or the button is released.</summary>
         private static UIElement _pressedElement;
         private static Point _pressedPoint;
-
-        public static bool GetAllowDrag(DependencyObject obj)
-        {
-            return (bool)obj.GetValue(AllowDragProperty);
-        }
-
-        public static void SetAllowDrag(DependencyObject obj, bool value)
-        {
-            obj.SetValue(AllowDragProperty, value);
-        }
 
         public static bool GetAllowCapturedDrag(DependencyObject obj)
         {
@@ -82,11 +68,7 @@ namespace Telerik.Windows.DragDrop
 
         public static void RemoveGiveFeedbackHandler(DependencyObject target, GiveFeedbackEventHandler handler)
         {
-            var wpfHandler = (System.Windows.GiveFeedbackEventHandler)RemoveWrapper(target, handler);
-            if (wpfHandler != null)
-            {
-                System.Windows.DragDrop.RemoveGiveFeedbackHandler(target, wpfHandler);
-            }
+            RemoveWrapper<System.Windows.GiveFeedbackEventHandler>(target, handler, System.Windows.DragDrop.RemoveGiveFeedbackHandler);
         }
 
         public static void AddDropHandler(DependencyObject target, DragEventHandler handler)
@@ -96,11 +78,7 @@ namespace Telerik.Windows.DragDrop
 
         public static void RemoveDropHandler(DependencyObject target, DragEventHandler handler)
         {
-            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
-            if (wpfHandler != null)
-            {
-                System.Windows.DragDrop.RemoveDropHandler(target, wpfHandler);
-            }
+            RemoveWrapper<System.Windows.DragEventHandler>(target, handler, System.Windows.DragDrop.RemoveDropHandler);
         }
 
         public static void AddDragEnterHandler(DependencyObject target, DragEventHandler handler)
@@ -110,11 +88,7 @@ namespace Telerik.Windows.DragDrop
 
         public static void RemoveDragEnterHandler(DependencyObject target, DragEventHandler handler)
         {
-            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
-            if (wpfHandler != null)
-            {
-                System.Windows.DragDrop.RemoveDragEnterHandler(target, wpfHandler);
-            }
+            RemoveWrapper<System.Windows.DragEventHandler>(target, handler, System.Windows.DragDrop.RemoveDragEnterHandler);
         }
 
         public static void AddDragLeaveHandler(DependencyObject target, DragEventHandler handler)
@@ -124,11 +98,7 @@ namespace Telerik.Windows.DragDrop
 
         public static void RemoveDragLeaveHandler(DependencyObject target, DragEventHandler handler)
         {
-            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
-            if (wpfHandler != null)
-            {
-                System.Windows.DragDrop.RemoveDragLeaveHandler(target, wpfHandler);
-            }
+            RemoveWrapper<System.Windows.DragEventHandler>(target, handler, System.Windows.DragDrop.RemoveDragLeaveHandler);
         }
 
         public static void AddDragOverHandler(DependencyObject target, DragEventHandler handler)
@@ -138,11 +108,7 @@ namespace Telerik.Windows.DragDrop
 
         public static void RemoveDragOverHandler(DependencyObject target, DragEventHandler handler)
         {
-            var wpfHandler = (System.Windows.DragEventHandler)RemoveWrapper(target, handler);
-            if (wpfHandler != null)
-            {
-                System.Windows.DragDrop.RemoveDragOverHandler(target, wpfHandler);
-            }
+            RemoveWrapper<System.Windows.DragEventHandler>(target, handler, System.Windows.DragDrop.RemoveDragOverHandler);
         }
 
         private static UIElement AsElement(DependencyObject target)
@@ -176,24 +142,28 @@ namespace Telerik.Windows.DragDrop
             Wrappers.GetOrCreateValue(target).Add(new KeyValuePair<Delegate, Delegate>(handler, wpfHandler));
         }
 
-        /// <summary>Forgets the latest wrapper of the handler and returns it, or null when there is none.</summary>
-        private static Delegate RemoveWrapper(DependencyObject target, Delegate handler)
+        /// <summary>
+        /// Forgets the latest wrapper of the handler and takes it off the element with the WPF remove
+        /// method; does nothing when there is none.
+        /// </summary>
+        private static void RemoveWrapper<TWpfHandler>(DependencyObject target, Delegate handler, Action<DependencyObject, TWpfHandler> removeWpfHandler)
+            where TWpfHandler : Delegate
         {
             List<KeyValuePair<Delegate, Delegate>> list;
             if (!Wrappers.TryGetValue(target, out list))
             {
-                return null;
+                return;
             }
 
             int index = list.FindLastIndex(p => p.Key.Equals(handler));
             if (index < 0)
             {
-                return null;
+                return;
             }
 
             Delegate wpfHandler = list[index].Value;
             list.RemoveAt(index);
-            return wpfHandler;
+            removeWpfHandler(target, (TWpfHandler)wpfHandler);
         }
 
         private static void OnAllowDragChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -207,7 +177,7 @@ namespace Telerik.Windows.DragDrop
             element.PreviewMouseLeftButtonDown -= OnPreviewMouseLeftButtonDown;
             element.PreviewMouseMove -= OnPreviewMouseMove;
             element.PreviewMouseLeftButtonUp -= OnPreviewMouseLeftButtonUp;
-            if (GetAllowDrag(element) || GetAllowCapturedDrag(element))
+            if (GetAllowCapturedDrag(element))
             {
                 element.PreviewMouseLeftButtonDown += OnPreviewMouseLeftButtonDown;
                 element.PreviewMouseMove += OnPreviewMouseMove;
@@ -249,19 +219,7 @@ namespace Telerik.Windows.DragDrop
             }
 
             _pressedElement = null;
-            DependencyObject captured = Mouse.Captured as DependencyObject;
-            if (captured != null && !GetAllowCapturedDrag(element) && !IsSelfOrDescendant(captured, element))
-            {
-                return;
-            }
-
             StartDrag(element, _pressedPoint);
-        }
-
-        private static bool IsSelfOrDescendant(DependencyObject candidate, DependencyObject ancestor)
-        {
-            Visual visual = candidate as Visual;
-            return candidate == ancestor || (visual != null && visual.IsDescendantOf(ancestor));
         }
 
         private static void StartDrag(UIElement source, Point startPoint)
