@@ -13,13 +13,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
     {
         private readonly Func<IList<StyleNode>> _columns;
 
-        internal ReportAttributeLocator(ReportDefinition reportDefinition, Func<IList<StyleNode>> columns)
+        internal ReportAttributeLocator(Func<IList<StyleNode>> columns)
         {
-            ReportDefinition = reportDefinition;
             _columns = columns;
         }
-
-        public ReportDefinition ReportDefinition { get; private set; }
 
         /// <summary>The start for a new column after the located columns.</summary>
         public int GetNextStart()

@@ -26,7 +26,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
                 AddGroups(group.ValidValues.Select(v => v.Value));
             }
 
-            AddGroups(reportDefinition.ReportSettingsCollectionNode.Select(c => Convert.ToString(c[ReportDefinition.GroupMember])));
+            Refresh();
             if (_groups.Count == 0)
             {
                 AddGroups(new[] { group == null ? string.Empty : Convert.ToString(group.DefaultValue) });
@@ -89,7 +89,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
         {
             _reportDefinition = reportDefinition;
             GroupName = groupName ?? string.Empty;
-            AttributeLocator = new ReportAttributeLocator(reportDefinition, () => SortedColumns.ToList());
+            AttributeLocator = new ReportAttributeLocator(() => SortedColumns.ToList());
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

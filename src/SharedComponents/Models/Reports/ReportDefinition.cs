@@ -46,7 +46,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
                 throw new ArgumentException("The style configuration describes no report columns at " + Path, "name");
             }
 
-            AttributeLocator = new ReportAttributeLocator(this, () => SortedColumns.ToList());
+            AttributeLocator = new ReportAttributeLocator(() => SortedColumns.ToList());
             ReportGroups = new ReportColumnGroups(this);
             model.StylePropertyChanged += OnStylePropertyChanged;
             model.StyleCollectionChanged += OnStyleCollectionChanged;
