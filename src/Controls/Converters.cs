@@ -96,21 +96,21 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Controls
     }
 
     /// <summary>
-    /// Turns an option (<see cref="IDisplayable"/>) into the views its edit providers make, through
-    /// the exported IViewLocator&lt;IDisplayable&gt;. Each conversion builds new views.
+    /// Turns an item into the views its edit providers make, through the exported
+    /// IViewLocator&lt;T&gt;. Each conversion builds new views.
     /// </summary>
-    public class OptionViewsConverter : IValueConverter
+    public abstract class LocatedViewsConverter<T> : IValueConverter where T : class
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var option = value as IDisplayable;
-            if (option == null)
+            var item = value as T;
+            if (item == null)
             {
                 return null;
             }
 
-            var locator = ServiceLocator.Current.GetInstance<IViewLocator<IDisplayable>>();
-            return locator.GetViews(new[] { option }).Select(x => x.View).ToList();
+            var locator = ServiceLocator.Current.GetInstance<IViewLocator<T>>();
+            return locator.GetViews(new[] { item }).Select(x => x.View).ToList();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -119,27 +119,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Controls
         }
     }
 
-    /// <summary>
-    /// Turns a display group into the views its group edit providers make, through the exported
-    /// IViewLocator&lt;IDisplayGroup&gt;. Each conversion builds new views.
-    /// </summary>
-    public class GroupViewsConverter : IValueConverter
+    /// <summary>Turns an option (<see cref="IDisplayable"/>) into the views its option edit providers make.</summary>
+    public class OptionViewsConverter : LocatedViewsConverter<IDisplayable>
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            var group = value as IDisplayGroup;
-            if (group == null)
-            {
-                return null;
-            }
+    }
 
-            var locator = ServiceLocator.Current.GetInstance<IViewLocator<IDisplayGroup>>();
-            return locator.GetViews(new[] { group }).Select(x => x.View).ToList();
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
-        }
+    /// <summary>Turns a display group into the views its group edit providers make.</summary>
+    public class GroupViewsConverter : LocatedViewsConverter<IDisplayGroup>
+    {
     }
 }
