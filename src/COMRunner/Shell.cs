@@ -38,6 +38,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.COMRunner
                 // Looked up on each call: the GalleryImages catalog joins when the module is built.
                 Models.StyleImages.Resolver = key => Microsoft.Practices.ServiceLocation.ServiceLocator.Current
                     .GetInstance<GalleryImages.IGalleryImageService>().GetImage(key);
+                // The saved drawing units apply from the start, not only after the options dialog.
+                container.GetExportedValue<SharedComponents.IUnitsService>().DisplayUnits = Properties.Settings.Default.DrawingUnits;
 
                 // The menu of the window reads ShowSaveAsMenuItem when the window is built.
                 var globalCommands = container.GetExportedValue<GlobalCommands>();
