@@ -84,7 +84,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
                 category.GetDisplayables(displayables);
 
             Assert.NotEmpty(displayables);
-            Assert.All(displayables, d => Assert.NotNull(d.DisplayableItem));
+            // Each option opens an editor that edits it: an A-text, a shown property, or the report
+            // files (their own provider); a table or hidden property would get none that edits it.
+            Assert.All(displayables, d => Assert.True(d is Report || d.DisplayableItem is AText || d.Id == "Supplementary.ReportFiles"
+                || (d.DisplayableItem as StyleProperty)?.Descriptor.Visible == true, d.Id));
         }
 
         [Fact]
