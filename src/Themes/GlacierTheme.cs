@@ -12,7 +12,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Themes
 		public GlacierTheme()
 		{
 			// Order matters: later dictionaries override keys of earlier ones when merged, so the
-			// toolkit bases come first, then the Glacier brushes; the ICP theme is the one Shadow uses.
+			// toolkit bases come first, then the Glacier brushes.
 			_resouceUris = new ReadOnlyCollection<Uri>(
 				new[]
 				{
@@ -28,7 +28,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Themes
 				new Uri("/Pelrenor.UX.WPF.Toolkit;component/Themes/Telerik.Windows.Controls.GridView.xaml", UriKind.Relative),
 				new Uri("/GalleryImages;component/Brushes-Glacier.xaml", UriKind.Relative), 
 				new Uri("/GalleryImages;component/Images.xaml", UriKind.Relative),
-				new Uri("/Pelrenor.UX.WPF.Themes.Shadow.ICP;component/Theme.xaml", UriKind.Relative), 
 				});
 		}
 
