@@ -35,6 +35,20 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         }
 
         [Fact]
+        public void HelpFilesAreWhereTheDefaultConfigurationLooksAndHoldTheTopicsTheCommandsOpen()
+        {
+            var configuration = new FileLocatorService.Configuration();
+            // Its folder beside the build output (xunit loads a shadow copy of the assembly).
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(configuration.HelpFileBasePath));
+
+            Assert.True(File.Exists(Path.Combine(folder, configuration.PrintGuidesFile)));
+            // The compiled help file's directory names each page uncompressed.
+            string chm = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(folder, configuration.HelpFile)));
+            Assert.StartsWith("ITSF", chm);
+            Assert.All(new[] { "/755629.htm", "/759338.htm", "/customer_support.htm", "/anti_piracy.htm" }, topic => Assert.Contains(topic, chm));
+        }
+
+        [Fact]
         public void LocalisedFileIsTheCultureThenTheLanguageThenEnglish()
         {
             CultureInfo previous = Thread.CurrentThread.CurrentCulture;
