@@ -510,11 +510,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                 if (viewModel.ExportSucceeded == null)
                 {
                     // No fragment to import, returning.
+                    File.Delete(viewModel.Path);
                     return;
                 }
 
                 if (viewModel.ExportSucceeded == false)
                 {
+                    File.Delete(viewModel.Path);
                     ReportStatus(false, "", Resources.ExportFragment_ExportFailed, "");
                     return;
                 }
@@ -602,13 +604,14 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
         protected virtual void Dispose(bool disposing)
         {
-            // The monitored model is released only on an explicit Dispose. The finalizer passes
-            // false and leaves managed objects alone. After the first call, later calls do
-            // nothing.
+            // The style service and the monitored model are released only on an explicit Dispose.
+            // The finalizer passes false and leaves managed objects alone. After the first call,
+            // later calls do nothing.
             if (!_disposed)
             {
                 if (disposing)
                 {
+                    ServiceLocator.Current.GetInstance<ICurrentStyleService>().PropertyChanged -= OnStyleServicePropertyChanged;
                     if (_monitoredStyleModel != null)
                     {
                         _monitoredStyleModel.StyleStateChanged -= OnStyleStateChanged;

@@ -4,6 +4,7 @@ using Microsoft.Practices.ServiceLocation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -49,9 +50,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
         };
         /// <summary>
         /// One behavior per ListBox, so enabling and disabling the same list reach the same
-        /// handlers.
+        /// handlers. The lists are held weakly, so a closed view's list and behavior are released.
         /// </summary>
-        private static readonly Dictionary<ListBox, ListBoxDragDropBehavior> _instances = new Dictionary<ListBox, ListBoxDragDropBehavior>();
+        private static readonly ConditionalWeakTable<ListBox, ListBoxDragDropBehavior> _instances = new ConditionalWeakTable<ListBox, ListBoxDragDropBehavior>();
         private DropDirection _dropDirection = DropDirection.None;
 
         public static readonly DependencyProperty IsEnabledProperty =
@@ -93,13 +94,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
         private static ListBoxDragDropBehavior GetAttachedBehavior(ListBox listBox)
         {
-            if (!_instances.ContainsKey(listBox))
-            {
-                _instances[listBox] = new ListBoxDragDropBehavior();
-                _instances[listBox].AssociatedObject = listBox;
-            }
-
-            return _instances[listBox];
+            return _instances.GetValue(listBox, list => new ListBoxDragDropBehavior { AssociatedObject = list });
         }
 
         protected virtual void Initialize()
@@ -197,6 +192,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             int sourceIndex = sortedList.IndexOf(draggedItem);
 
             var itemToDrag = GetListBoxItem(sourceIndex);
+            // No container (not generated yet, or virtualized out of view): nothing to drag from.
+            if (itemToDrag == null) return;
             // The start point is relative to the item. It is moved into list coordinates, where
             // IndexUnderDragCursor measures item bounds.
             var transform = itemToDrag.TransformToAncestor(listBox);

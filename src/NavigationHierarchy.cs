@@ -79,9 +79,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             var xslTransform = new XslCompiledTransform();
             try
             {
-                // The XsltSettings arguments enable the document() function and embedded script,
-                // so the stylesheet can read other files and run code.
-                xslTransform.Load(customizationFile, new XsltSettings(true, true), null);
+                // The document() function and embedded script stay disabled, so the stylesheet can
+                // neither read other files nor run code.
+                xslTransform.Load(customizationFile, XsltSettings.Default, null);
             }
             catch (Exception err)
             {

@@ -1,10 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
+using Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling;
 using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
@@ -49,6 +53,38 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Equal(3 / 25.4, editor.Value.Value, 9);
             Assert.Contains("Value", editorChanges);
             Assert.Empty(container.ClearableOptions);
+
+            // A container given no group yet lets the style's changes pass, and once dropped the
+            // style does not keep it.
+            WeakReference dropped = NewContainer(model);
+            editor.Value = 0.25;
+            Assert.Equal(6.35, (double)model.GetStyleProperty("Drawing.Layers.TextHeight").Value, 9);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(dropped.IsAlive);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference NewContainer(IStyleModel model)
+        {
+            return new WeakReference(new GroupContainerViewModel(new CurrentStyleService { Current = model }));
+        }
+
+        [Fact]
+        public void IntegerLengthEnteredInInchesIsStoredRoundedToWholeMillimetres()
+        {
+            string config = Path.GetDirectoryName(SampleStyleFiles.Copy("<Style Name='T' Version='2'><Drawing><Layers><Offset>1</Offset></Layers></Drawing></Style>"));
+            File.WriteAllText(Path.Combine(config, "StyleConfiguration.xml"),
+                "<StyleConfiguration><Property Path='Drawing.Layers.Offset' DataType='Integer' UnitsType='du' Default='0' /></StyleConfiguration>");
+            string path = Path.Combine(config, "SampleStyle.xml");
+            IStyleModel model = StyleModelFactory.FromStyle(new Style(new ConfigConnection(config), path, "Default"), path);
+            var units = new UnitsService { DisplayUnits = "in" };
+            var editor = new NumericOptionEditProviderViewModel(units) { Property = model.GetStyleProperty("Drawing.Layers.Offset") };
+
+            // 1 mm shows as 1/25.4 in, which converts back to 0.999... mm.
+            editor.Value = editor.Value;
+
+            Assert.Equal(1, model.GetStyleProperty("Drawing.Layers.Offset").Value);
         }
 
         [Fact]

@@ -116,6 +116,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.All(_reporter.Messages, m => Assert.Equal(ErrorLevel.SystemError, m.Level));
             Assert.Contains(missing, _reporter.Messages[0].Text);
             Assert.Equal(2, _reporter.Messages.Count);
+
+            // It may not read other files.
+            Write("other.xml", "<Category Identifier='9' DisplayName='Other'/>");
+            string reads = Write("reads.xsl",
+                "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>" +
+                "<xsl:template match='/'><Categories><xsl:copy-of select=\"document('other.xml')\"/></Categories></xsl:template></xsl:stylesheet>");
+            Assert.ThrowsAny<Exception>(() => NavigationHierarchy.ApplyCustomization(XDocument.Parse(Hierarchy), reads, _reporter));
         }
 
         [Fact]

@@ -135,6 +135,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
             Assert.Null(_preview.MsgFileText);
             Assert.True(_preview.HasReportText);
             Assert.Equal("ITEM-CODE   DESCRIPTION", _preview.ReportText);
+
+            // Another report's tab: the run made no file of its type, and the view is told.
+            var changed = new System.Collections.Generic.List<string>();
+            _preview.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            _preview.Report = Report("CutPipeReport");
+            Assert.Contains("HasReportText", changed);
+            Assert.False(_preview.HasReportText);
             Directory.Delete(run, true);
         }
 

@@ -90,15 +90,16 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
             }
             set
             {
-                // Handlers move from the old property to the new one so a discarded property does
-                // not keep this view model alive or raise stale notifications.
+                // Handlers move from the old property to the new one, and the property holds them
+                // weakly, so neither a discarded property nor a discarded view model keeps this
+                // view model alive or raises stale notifications.
                 if (_property != value)
                 {
                     if (_property != null)
-                        _property.PropertyChanged -= OnPropertyChanged;
+                        PropertyChangedEventManager.RemoveHandler(_property, OnPropertyChanged, "");
                     _property = value;
                     if (_property != null)
-                        _property.PropertyChanged += OnPropertyChanged;
+                        PropertyChangedEventManager.AddHandler(_property, OnPropertyChanged, "");
                     OnPropertyChanged(() => Property);
                     // The value tables must be rebuilt before the IsPropertySet notifications,
                     // because those getters index _internalValues.

@@ -80,7 +80,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
 
             set
             {
-                if (Property != null)
+                // A cleared selection (null) writes nothing.
+                if (Property != null && value != null)
                     Property.Value = value.Value;
             }
         }
@@ -117,12 +118,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
         private void UpdatePropertyData(StyleProperty newValue)
         {
             // Unhook the old property before switching, so its later changes no longer refresh
-            // this editor.
+            // this editor. The property holds the handler weakly, so a discarded editor is not
+            // kept alive by it.
             if (_property != null)
-                _property.PropertyChanged -= _property_PropertyChanged;
+                PropertyChangedEventManager.RemoveHandler(_property, _property_PropertyChanged, "");
             _property = newValue;
             if (_property != null)
-                _property.PropertyChanged += _property_PropertyChanged;
+                PropertyChangedEventManager.AddHandler(_property, _property_PropertyChanged, "");
             OnPropertyChanged(() => Property);
 
             if (_property != null)

@@ -112,8 +112,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
                     double internalValue = _unitsService.ConvertToInternalUnits((double)value,
                         _property.Descriptor.UnitsType);
 
+                    // Rounded, as the conversion can give 6.999... for 7.
                     if (_property.Descriptor.DataType == StyleConfigurationProperty.DataTypes.INTEGER)
-                        _property.Value = (int)internalValue;
+                        _property.Value = (int)Math.Round(internalValue);
                     else
                         _property.Value = internalValue;
                 }

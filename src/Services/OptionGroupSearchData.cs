@@ -26,10 +26,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
                 Assembly assembly = provider.Value.GetType().Assembly;
 
                 string[] resourceNames = assembly.GetManifestResourceNames();
-                // Index 1 of the manifest resource names is assumed to be the resources file; the
-                // order of these names decides which file is read, and an assembly with fewer than
-                // two resources throws here.
-                string baseName = resourceNames[1]; // [1]: Name of resources file
+                // The resources file is the one that is not the compiled XAML (".g.resources"),
+                // whatever the order of the names.
+                string baseName = Array.Find(resourceNames, n => n.EndsWith(".resources") && !n.EndsWith(".g.resources"));
 
                 // The ResourceManager expects the base name without the ".resources" extension.
                 if (baseName.EndsWith(".resources"))

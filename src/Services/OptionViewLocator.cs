@@ -79,6 +79,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
 				}
 
 				var viewFound = false;
+				var viewCount = views.Count;
 
 				// Every specific provider whose PropertyNames lists the option id is asked, so one
 				// option can yield several views.
@@ -103,14 +104,15 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
 							string.Format(
 								Resources.UnexpectedExceptionThrown,
 								this.GetType().Name,
-								exportedProvider.Value.GetType(),
+								// A provider that failed to construct has no value to name.
+								exportedProvider.IsValueCreated ? exportedProvider.Value.GetType() : typeof(IOptionEditProvider),
 								ex.GetType().Name,
 								ex.Message),
 							Category.Debug,
 							Priority.High);
-						// A throwing provider clears the flag, so a later specific match or the
-						// generic fallback can still supply a view.
-						viewFound = false;
+						// A throwing provider clears the flag unless an earlier one gave a view, so a
+						// later specific match or the generic fallback can still supply one.
+						viewFound = views.Count > viewCount;
 					}
 
 					if (viewInstance != null)
@@ -145,7 +147,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
 								string.Format(
 									Resources.UnexpectedExceptionThrown,
 									this.GetType(),
-									exportedProvider.Value.GetType().Name,
+									(exportedProvider.IsValueCreated ? exportedProvider.Value.GetType() : typeof(IGenericOptionEditProvider)).Name,
 									ex.GetType().Name,
 									ex.Message),
 								Category.Debug,

@@ -285,6 +285,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
             string runSample = Path.Combine(runRoot, sampleName);
 
             // The run folder is new for each call, so there is no older file to partly overwrite.
+            using (resource.Stream)
             using (FileStream fs = File.OpenWrite(runSample))
             {
                 resource.Stream.CopyTo(fs);
@@ -311,9 +312,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
             // errors", ignoring case. Output files are collected either way.
             bool errorTextSuccess = string.IsNullOrEmpty(pi.ErrorText) || pi.ErrorText.ToLowerInvariant() == "no errors";
 
-            return (!hrSuccess || !errorTextSuccess)
+            SampleRunResults results = (!hrSuccess || !errorTextSuccess)
                 ? new SampleRunResults(false, CollectOutputFiles(pi), isoDir, returnCode, pi.ErrorText)
                 : new SampleRunResults(true, CollectOutputFiles(pi), isoDir, null);
+            // The engine is released now rather than at some later garbage collection.
+            if (Marshal.IsComObject(pi))
+                Marshal.ReleaseComObject(pi);
+            return results;
         }
 
         private static List<IsogenOutputFile> CollectOutputFiles(PersonalIsogen pi)

@@ -28,21 +28,21 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 		}
 
 		/// <summary>
-		/// Each change of the attached value adds another handler and none is removed; the handler
-		/// compares against the value captured at that change.
+		/// The element keeps one handler, which compares against the value attached now; a
+		/// cleared value blocks nothing.
 		/// </summary>
 		private static void OnNewFocusTypePropertyChanged(DependencyObject d,
 			DependencyPropertyChangedEventArgs e)
 		{
-			((UIElement)d).PreviewLostKeyboardFocus += (sender, args) => OnPreviewLostKeyboardFocus(args, e);
+			((UIElement)d).PreviewLostKeyboardFocus -= OnPreviewLostKeyboardFocus;
+			((UIElement)d).PreviewLostKeyboardFocus += OnPreviewLostKeyboardFocus;
 		}
 
-		private static void OnPreviewLostKeyboardFocus(KeyboardFocusChangedEventArgs e, 
-			DependencyPropertyChangedEventArgs args)
+		private static void OnPreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
 		{
 			// Focus is kept only when the element about to receive it has a runtime type name
 			// equal to the attached string, for example "Popup".
-			if (e.NewFocus != null && e.NewFocus.GetType().Name == args.NewValue.ToString())
+			if (e.NewFocus != null && e.NewFocus.GetType().Name == GetNewFocusType((DependencyObject)sender))
 				e.Handled = true;
 		}
 		#endregion

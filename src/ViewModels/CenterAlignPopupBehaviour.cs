@@ -12,6 +12,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 	{
 		CenterAlignPopupBehaviour() { }
 
+		/// <summary>Each popup's layout handler, so the one attached to a target can be detached again.</summary>
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Popup, System.EventHandler> _handlers =
+			new System.Runtime.CompilerServices.ConditionalWeakTable<Popup, System.EventHandler>();
+
 		public static readonly DependencyProperty PlacementTargetProperty =
 			DependencyProperty.RegisterAttached("PlacementTarget", typeof(UIElement),
 												typeof(CenterAlignPopupBehaviour),
@@ -35,17 +39,17 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 			var newValue = e.NewValue as UIElement;
 			var oldValue = e.OldValue as UIElement;
 
-			// Detaching needs the same delegate instance; a new lambda never equals the one
-			// attached earlier.
+			// Detaching needs the same delegate instance, so each popup keeps one.
+			System.EventHandler handler = _handlers.GetValue(popup, p => (sender, args) => OnLayoutUpdated(p, sender, args));
 			if (oldValue != null)
-				oldValue.LayoutUpdated -= (sender, args) => OnLayoutUpdated(popup, sender, args);
+				oldValue.LayoutUpdated -= handler;
 
 			// The attached target is forwarded to the popup's own PlacementTarget so normal
 			// placement still applies before the offsets.
 			popup.PlacementTarget = newValue;
 
 			if (newValue != null)
-				newValue.LayoutUpdated += (sender, args) => OnLayoutUpdated(popup, sender, args);
+				newValue.LayoutUpdated += handler;
 		}
 
 		/// <summary>

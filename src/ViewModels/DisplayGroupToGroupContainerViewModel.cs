@@ -75,6 +75,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
     {
         private IDisplayGroup _group;
         readonly ICurrentStyleService _currentStyleService;
+        readonly PropertyChangedEventHandler _styleHandler;
         private bool _isOptionsPaneVisible;
 
         public IDisplayGroup Group
@@ -101,8 +102,15 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             _currentStyleService = currentStyleService;
 
             // Hooks the current style so that option values changed elsewhere refresh the
-            // clearable list.
-            _currentStyleService.Current.StylePropertyChanged += OnStylePropertyChanged;
+            // clearable list. The hook holds the container weakly, so a container the view has
+            // dropped is collected and its finalizer unhooks it.
+            var container = new WeakReference(this);
+            _styleHandler = (s, e) =>
+            {
+                var self = container.Target as GroupContainerViewModel;
+                if (self != null) self.OnStylePropertyChanged(s, e);
+            };
+            _currentStyleService.Current.StylePropertyChanged += _styleHandler;
 
             ClearOptionCommand = new DelegateCommand<IDisplayable>(ClearOption);
             ToggleClearableOptionsList = new DelegateCommand(() =>
@@ -119,7 +127,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             // swallowed.
             try
             {
-                _currentStyleService.Current.StylePropertyChanged -= OnStylePropertyChanged;
+                _currentStyleService.Current.StylePropertyChanged -= _styleHandler;
             }
             catch (Exception) { }
         }
@@ -131,7 +139,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
         {
             get
             {
-                return Group.DisplayName;
+                return Group == null ? null : Group.DisplayName;
             }
         }
 
@@ -221,6 +229,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 
         private void OnStylePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // A container with no group yet has nothing to refresh.
+            if (Group == null) return;
             foreach(var displayableObject in Group.Displayables)
             {
                 // Only property names that belong to this group refresh it. Returning after the

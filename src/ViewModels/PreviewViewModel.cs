@@ -22,7 +22,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
     {
         StyleProperty _templateFileProp;
         StyleProperty _outputFmtProp;
-        readonly StyleProperty _autoCadUnits;
+        StyleProperty _autoCadUnits;
         Color _backgroundColour = Colors.White;
         int _sheetNumber = 0;
         Sheet _activeSheet;
@@ -85,10 +85,14 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
         /// <param name="e"></param>
         private void _currentStyleService_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Only a switch of the whole current style re-reads the properties. The handlers on
-            // the previous style's properties stay attached, and a new handler is added each time.
+            // Only a switch of the whole current style re-reads the properties. The handlers move
+            // from the previous style's properties to the new style's.
             if (e.PropertyName == PropertySupport.ExtractPropertyName(() => _currentStyleService.Current))
             {
+                this._outputFmtProp.PropertyChanged -= _outputFmtProp_PropertyChanged;
+                this._templateFileProp.PropertyChanged -= _templateFileProp_PropertyChanged;
+                this._autoCadUnits.PropertyChanged -= _autoCadUnits_PropertyChanged;
+
                 //   the new style's output format decides the color table
                 this._outputFmtProp = _currentStyleService.Current.GetStyleProperty("Drawing.Controls.OutputFormat");
                 this._outputFmtProp.PropertyChanged += (_outputFmtProp_PropertyChanged);
@@ -97,6 +101,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                 this._templateFileProp = _currentStyleService.Current.GetStyleProperty("DrawingFrame.TemplateFile");
                 this._templateFileProp.PropertyChanged += (_templateFileProp_PropertyChanged);
                 this.OnPropertyChanged(() => BackingSheet);
+
+                this._autoCadUnits = _currentStyleService.Current.GetStyleProperty("DrawingFrame.DXFUnits");
+                this._autoCadUnits.PropertyChanged += _autoCadUnits_PropertyChanged;
+                this.OnPropertyChanged(() => AutoCadUnits);
             }
         }
 
@@ -256,10 +264,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 
                 int lastSheetIndex = Sheets.Count - 1;
                 // With no active sheet the index is -1. IsNextSheet is then true unless the list
-                // is empty (last index -1), and IsPreviousSheet is true because -1 is not 0.
+                // is empty (last index -1), and IsPreviousSheet is false, as for the first sheet.
                 int activeSheetIndex = Sheets.IndexOf(ActiveSheet);
                 IsNextSheet = lastSheetIndex == activeSheetIndex ? false : true;
-                IsPreviousSheet = activeSheetIndex == 0 ? false : true;
+                IsPreviousSheet = activeSheetIndex > 0;
                 OnPropertyChanged(() => ActiveSheet);
             }
         }

@@ -242,13 +242,14 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             get { return _isBusy; }
             set
             {
-                // Notifications, including IsNotBusy used by the refresh command guard, fire only
-                // on an actual change.
+                // Notifications, including IsNotBusy and the refresh command's guard that reads
+                // it, fire only on an actual change.
                 if (_isBusy != value)
                 {
                     _isBusy = value;
                     OnPropertyChanged(() => IsBusy);
                     OnPropertyChanged(() => IsNotBusy);
+                    ((DelegateCommandBase)RefreshPreviewCommand).RaiseCanExecuteChanged();
                 }
             }
         }

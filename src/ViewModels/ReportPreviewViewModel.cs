@@ -42,9 +42,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                 if (_report != value)
                 {
                     _report = value;
-                    // Changing the report only raises ReportText; HasReportText is raised only
-                    // after a sample run completes.
+                    // The new report may have an output file of the last run or none.
                     OnPropertyChanged(() => ReportText);
+                    OnPropertyChanged(() => HasReportText);
                 }
             }
         }
