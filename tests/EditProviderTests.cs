@@ -73,10 +73,10 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         [Fact]
         public void IntegerLengthEnteredInInchesIsStoredRoundedToWholeMillimetres()
         {
-            string config = Path.GetDirectoryName(SampleStyleFiles.Copy("<Style Name='T' Version='2'><Drawing><Layers><Offset>1</Offset></Layers></Drawing></Style>"));
+            string path = SampleStyleFiles.Copy("<Style Name='T' Version='2'><Drawing><Layers><Offset>1</Offset></Layers></Drawing></Style>");
+            string config = Path.GetDirectoryName(path);
             File.WriteAllText(Path.Combine(config, "StyleConfiguration.xml"),
                 "<StyleConfiguration><Property Path='Drawing.Layers.Offset' DataType='Integer' UnitsType='du' Default='0' /></StyleConfiguration>");
-            string path = Path.Combine(config, "SampleStyle.xml");
             IStyleModel model = StyleModelFactory.FromStyle(new Style(new ConfigConnection(config), path, "Default"), path);
             var units = new UnitsService { DisplayUnits = "in" };
             var editor = new NumericOptionEditProviderViewModel(units) { Property = model.GetStyleProperty("Drawing.Layers.Offset") };
