@@ -1,5 +1,22 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
 using System.Linq;
+using System.Windows.Input;
+using System.Xml;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search;
+using Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels;
+using Pelrenor.PersonalISOGEN.MaterialDataNet;
+using Microsoft.Practices.Prism.Commands;
+using Microsoft.Practices.Prism.Logging;
+using Microsoft.Practices.Prism.Mvvm;
+using Microsoft.Practices.ServiceLocation;
+using Category = Microsoft.Practices.Prism.Logging.Category;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     
@@ -7,32 +24,29 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     /// <summary>
     /// A factory class that provides a means of creation for instances of NeutralFileReportAttributesGep.
     /// </summary>
-    [Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.GenericOptionGroupEditProviderExportAttribute(2147483547)]
-    public class NeutralFileReportAttributesGep : Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IGenericOptionGroupEditProvider, Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IOptionGroupEditProvider, Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IGenericEditProvider {
+    [GenericOptionGroupEditProviderExport(Int32.MaxValue - 100)]
+    public class NeutralFileReportAttributesGep : IGenericOptionGroupEditProvider, IOptionGroupEditProvider, IGenericEditProvider {
         
-        public Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search.ISearchData GetSearchData(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup group) {
+        public ISearchData GetSearchData(IDisplayGroup group) {
             return null;
         }
         
-        public bool Supports(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup group) {
-            // The value is not used; it only fills the out argument of TryParse.
-            int test = int.MinValue;
+        public bool Supports(IDisplayGroup group) {
             // A group whose Identifier parses as an int is refused. This check and the
             // NeutralReportFile name check are the reverse of ReportAttributesGep.Supports, so for
             // any given group at most one of the two providers accepts it.
-            bool retVal = ((group.Displayables.Count == 1) 
-                        && (group.Displayables[0] is Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Report) 
-                        && (!int.TryParse(group.Identifier, out test)) 
-                        && (((Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Report)(group.Displayables[0])).ReportDefinition.Name.Equals("NeutralReportFile", System.StringComparison.OrdinalIgnoreCase)));
-            return retVal;
+            return group.Displayables.Count == 1
+                        && group.Displayables[0] is Report
+                        && !int.TryParse(group.Identifier, out _)
+                        && ((Report)group.Displayables[0]).ReportDefinition.Name.Equals("NeutralReportFile", StringComparison.OrdinalIgnoreCase);
         }
         
-        public System.Windows.FrameworkElement GetViewInstance(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup group) {
+        public System.Windows.FrameworkElement GetViewInstance(IDisplayGroup group) {
             // View and view model are resolved separately and joined by DataContext. Group is
             // assigned before the view is returned, because the Group setter is what fills
             // Attributes.
-            Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.NeutralFileReportAttributesGepV view = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.NeutralFileReportAttributesGepV>();
-            Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.NeutralFileReportAttributesGepVm viewModel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.NeutralFileReportAttributesGepVm>();
+            NeutralFileReportAttributesGepV view = ServiceLocator.Current.GetInstance<NeutralFileReportAttributesGepV>();
+            NeutralFileReportAttributesGepVm viewModel = ServiceLocator.Current.GetInstance<NeutralFileReportAttributesGepVm>();
             // The Group setter casts Displayables[0] to Report. That holds only for groups this
             // provider's Supports has accepted.
             viewModel.Group = group;
@@ -40,7 +54,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             return view;
         }
         
-        public bool Supports(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.IDisplayable option) {
+        public bool Supports(IDisplayable option) {
             return false;
         }
     }
@@ -48,15 +62,15 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     /// <summary>
     /// An abstract base class for providing change capabilities to attribute view models used by report attribute edit providers.
     /// </summary>
-    public abstract class ReportAttributesGepVmBase : Microsoft.Practices.Prism.Mvvm.BindableBase {
+    public abstract class ReportAttributesGepVmBase : BindableBase {
         
-        private System.Collections.ObjectModel.ReadOnlyCollection<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> _attributes;
+        private ReadOnlyCollection<ReportedAttribute> _attributes;
         
-        private Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup _group;
+        private IDisplayGroup _group;
         
-        protected Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Report _selectedReport;
+        protected Report _selectedReport;
         
-        protected readonly Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.IStyleModel _styleModel;
+        protected readonly IStyleModel _styleModel;
         
         protected const string ATTRIBUTE_NAME = "AttributeName";
         
@@ -67,7 +81,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <summary>
         /// Gets the command invoked when adding an attribute to the report.
         /// </summary>
-        public System.Windows.Input.ICommand AddAttributeCommand {
+        public ICommand AddAttributeCommand {
             get;
             private set;
         }
@@ -75,7 +89,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <summary>
         /// Gets the command invoked when removing an attribute to the report.
         /// </summary>
-        public System.Windows.Input.ICommand RemoveAttributeCommand {
+        public ICommand RemoveAttributeCommand {
             get;
             private set;
         }
@@ -83,7 +97,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <summary>
         /// Gets the command invoked when toggling the included status of an attribute in the report.
         /// </summary>
-        public System.Windows.Input.ICommand ToggleAttributeCommand {
+        public ICommand ToggleAttributeCommand {
             get;
             private set;
         }
@@ -92,48 +106,48 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// Generates the list attributes to display for the view.
         /// </summary>
         /// <returns>An enumerable list of attributes that may be in the report.</returns>
-        protected abstract System.Collections.Generic.IEnumerable<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> GenerateAttributes();
+        protected abstract IEnumerable<ReportedAttribute> GenerateAttributes();
         
         /// <summary>
         /// Adds an attribute to the report.
         /// </summary>
         /// <param name="reportedAttribute">The attribute to be added.</param>
-        protected abstract void AddAttribute(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute reportedAttribute);
+        protected abstract void AddAttribute(ReportedAttribute reportedAttribute);
         
         /// <summary>
         /// Removes an attribute from the report.
         /// </summary>
         /// <param name="reportedAttribute">The attribute to be removed.</param>
-        protected abstract void RemoveAttribute(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute reportedAttribute);
+        protected abstract void RemoveAttribute(ReportedAttribute reportedAttribute);
         
         /// <summary>
         /// Initializes a new instance of the ReportAttributesGepVmBase class.
         /// </summary>
         /// <param name="styleModel">Information on the current style being used by this application instance.</param>
-        protected ReportAttributesGepVmBase(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.IStyleModel styleModel) {
+        protected ReportAttributesGepVmBase(IStyleModel styleModel) {
             _styleModel = styleModel;
-            AddAttributeCommand = new Microsoft.Practices.Prism.Commands.DelegateCommand<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>(AddAttribute);
-            RemoveAttributeCommand = new Microsoft.Practices.Prism.Commands.DelegateCommand<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>(RemoveAttribute);
-            ToggleAttributeCommand = new Microsoft.Practices.Prism.Commands.DelegateCommand<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>(ToggleAttribute);
+            AddAttributeCommand = new DelegateCommand<ReportedAttribute>(AddAttribute);
+            RemoveAttributeCommand = new DelegateCommand<ReportedAttribute>(RemoveAttribute);
+            ToggleAttributeCommand = new DelegateCommand<ReportedAttribute>(ToggleAttribute);
         }
         
         /// <summary>
         /// Gets the collection of ReportedAttributes to display in the view.
         /// </summary>
-        public System.Collections.ObjectModel.ReadOnlyCollection<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> Attributes {
+        public ReadOnlyCollection<ReportedAttribute> Attributes {
             get {
                 return _attributes;
             }
             private set {
                 _attributes = value;
-                this.OnPropertyChanged(() => Attributes);
+                OnPropertyChanged(() => Attributes);
             }
         }
         
         /// <summary>
         /// Gets the group this view model is bound to.
         /// </summary>
-        public Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup Group {
+        public IDisplayGroup Group {
             get {
                 return _group;
             }
@@ -142,14 +156,14 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
                 // Group.Displayables[0] must be a Report; Supports checks exactly this before any
                 // view model is made, so a group that skipped that check throws
                 // InvalidCastException here.
-                _selectedReport = (Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Report)(Group.Displayables[0]);
+                _selectedReport = (Report)Group.Displayables[0];
                 // The order matters: _group and _selectedReport have to be set before this line,
                 // because GenerateAttributes reads both Group and _selectedReport.
-                System.Collections.Generic.List<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> attributes = new System.Collections.Generic.List<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>(GenerateAttributes());
+                List<ReportedAttribute> attributes = new List<ReportedAttribute>(GenerateAttributes());
                 // The list is sorted by DisplayName once, when Group is set; Attributes is not
                 // rebuilt when columns are added or removed, only when Group is assigned again.
                 attributes.Sort(CompareReportedAttributes);
-                Attributes = new System.Collections.ObjectModel.ReadOnlyCollection<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>(attributes);
+                Attributes = new ReadOnlyCollection<ReportedAttribute>(attributes);
                 // Group is raised after Attributes, so a listener to Group that reads Attributes
                 // sees the new list.
                 OnPropertyChanged(() => Group);
@@ -162,8 +176,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <param name="reportedAttribute1">One of two attributes under comparison.</param>
         /// <param name="reportedAttribute2">One of two attributes under comparison.</param>
         /// <returns>A negative number, zero, or a positive number if the first parameter falls before, equal to, or after the second parameter.</returns>
-        private static int CompareReportedAttributes(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute reportedAttribute1, Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute reportedAttribute2) {
-            return Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.AttributeUtilities.CompareAttributeNames(reportedAttribute1.DisplayName, reportedAttribute2.DisplayName);
+        private static int CompareReportedAttributes(ReportedAttribute reportedAttribute1, ReportedAttribute reportedAttribute2) {
+            return AttributeUtilities.CompareAttributeNames(reportedAttribute1.DisplayName, reportedAttribute2.DisplayName);
         }
         
         /// <summary>
@@ -171,7 +185,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// result to the backend model.
         /// </summary>
         /// <param name="reportedAttribute">The attribute to toggle.</param>
-        protected void ToggleAttribute(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute reportedAttribute) {
+        protected void ToggleAttribute(ReportedAttribute reportedAttribute) {
             // The choice between add and remove is made from the live report definition, not from
             // any state held in this view model, so toggling twice returns the report to where it
             // started.
@@ -187,9 +201,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     /// <summary>
     /// A view model for editing attributes of reports containing in "NeutralReportFile"-mode.
     /// </summary>
-    [System.ComponentModel.Composition.PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
-    [System.ComponentModel.Composition.Export()]
-    internal class NeutralFileReportAttributesGepVm : Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.ReportAttributesGepVmBase {
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [Export]
+    internal class NeutralFileReportAttributesGepVm : ReportAttributesGepVmBase {
         
         private const string XPATH_CONTEXT_PROPERTIES_1 = "//ALIAS-ATTRIBUTE-SET/CONTEXT-PROPERTIES/";
         
@@ -219,14 +233,14 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         
         private const string ENABLED = "Enabled";
         
-        private readonly Microsoft.Practices.Prism.Logging.ILoggerFacade _logger;
+        private readonly ILoggerFacade _logger;
         
         /// <summary>
         /// Initializes a new instance of the NeutralFileReportAttributesGepVm class.
         /// </summary>
         /// <param name="styleService">Exposes the current style.</param>
-        [System.ComponentModel.Composition.ImportingConstructor()]
-        public NeutralFileReportAttributesGepVm(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.ICurrentStyleService styleService, Microsoft.Practices.Prism.Logging.ILoggerFacade logger) : 
+        [ImportingConstructor]
+        public NeutralFileReportAttributesGepVm(ICurrentStyleService styleService, ILoggerFacade logger) : 
                 base(styleService.Current) {
             _logger = logger;
         }
@@ -235,18 +249,18 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// Generates the list attributes to display for the view.
         /// </summary>
         /// <returns>An enumerable list of attributes that may be in the report.</returns>
-        protected override System.Collections.Generic.IEnumerable<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> GenerateAttributes() {
-            System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> attribs;
+        protected override IEnumerable<ReportedAttribute> GenerateAttributes() {
+            HashSet<ReportedAttribute> attribs;
             // A non-empty identifier means the group names one POD context, so only that context's
             // attributes are listed. An empty identifier means the report's own list of attribute
             // names is used instead.
             if (Group.Identifier.Length > 0) {
-                attribs = new System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>(GetPODNeutralFileAttributes(POD_GROUP_DEFAULT, Group.Identifier));
+                attribs = new HashSet<ReportedAttribute>(GetPODNeutralFileAttributes(POD_GROUP_DEFAULT, Group.Identifier));
             }
             else {
-                attribs = new System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>();
-                System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> PODAttribs = new System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>();
-                foreach (Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.ReportAttribute node in _selectedReport.Attributes) {
+                attribs = new HashSet<ReportedAttribute>();
+                HashSet<ReportedAttribute> PODAttribs = new HashSet<ReportedAttribute>();
+                foreach (ReportAttribute node in _selectedReport.Attributes) {
                     if (!string.IsNullOrEmpty(node.Context)) {
                         // These contexts are collected only so their attributes can be taken out
                         // of the report's own list further down. Nodes with a null or empty
@@ -257,11 +271,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
                 // The cast assumes the AttributeName member is described by a
                 // StringStylePropertyDescriptor; a different descriptor type throws
                 // InvalidCastException here.
-                System.Collections.Generic.IEnumerable<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ValidValue> dumpAttributes = ((Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.StringStylePropertyDescriptor)_selectedReport.ReportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ATTRIBUTE_NAME)).ValidValues;
-                foreach (Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ValidValue items in dumpAttributes) {
+                IEnumerable<ValidValue> dumpAttributes = ((StringStylePropertyDescriptor)_selectedReport.ReportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ATTRIBUTE_NAME)).ValidValues;
+                foreach (ValidValue items in dumpAttributes) {
                     // These entries get an empty context. ExceptWith below can only drop them if
                     // ReportedAttribute equality does not depend on context.
-                    attribs.Add(new Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute(_styleModel, items.Value, string.Empty, _selectedReport.ReportDefinition));
+                    attribs.Add(new ReportedAttribute(_styleModel, items.Value, string.Empty, _selectedReport.ReportDefinition));
                 }
                 // Because this is a set difference, a name listed both for the report and under a
                 // POD context is shown only once, and never as a plain entry.
@@ -276,13 +290,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// </summary>
         /// <param name="sortedList">The list in question.  Intentionally a copy so that it is independant of other logic.</param>
         /// <param name="nodeIndex">The source index provided.</param>
-        private static void SelectPreviousReportItem(System.Collections.Generic.IList<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.StyleNode> sortedList, int nodeIndex) {
+        private static void SelectPreviousReportItem(IList<StyleNode> sortedList, int nodeIndex) {
             // An empty list leaves the current selection alone.
             if (sortedList.Count > 0) {
                 // The index is clamped to the last item. For example, an index of 5 on a 3-item
                 // list selects item 2.
                 nodeIndex = Math.Min(nodeIndex, sortedList.Count - 1);
-                Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels.ReportPreviewViewModel previewModel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels.ReportPreviewViewModel>();
+                ReportPreviewViewModel previewModel = ServiceLocator.Current.GetInstance<ReportPreviewViewModel>();
                 // The null check guards against the locator returning null. Locators that throw
                 // instead of returning null are not covered by it.
                 if (previewModel != null) {
@@ -295,8 +309,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// Handles the task of adding an attribute to the report.
         /// </summary>
         /// <param name="reportedAttribute">The attribute to be added.</param>
-        protected override void AddAttribute(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute reportedAttribute) {
-            System.Collections.Generic.IList<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.StyleNode> visibleAttributes = _selectedReport.ReportDefinition.ReportGroups.SelectedGroup.SortedColumns.ToList();
+        protected override void AddAttribute(ReportedAttribute reportedAttribute) {
+            IList<StyleNode> visibleAttributes = _selectedReport.ReportDefinition.ReportGroups.SelectedGroup.SortedColumns.ToList();
             // With no visible columns the new column starts at 1. Otherwise the locator picks the
             // next free start after the existing columns.
             int nodeStart = 1;
@@ -346,13 +360,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// Handles the task of removing an attribute from the report.
         /// </summary>
         /// <param name="reportedAttribute">The attribute to be removed.</param>
-        protected override void RemoveAttribute(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute reportedAttribute) {
+        protected override void RemoveAttribute(ReportedAttribute reportedAttribute) {
             // Stored AttributeName values are mapped to their ISOGEN name before comparing with
             // Id. Only the first match is removed, so duplicates stay. ToString throws if any node
             // lacks an AttributeName value.
-            Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.StyleNode node = _selectedReport.ReportDefinition.ReportSettingsCollectionNode.FirstOrDefault(x => GetIsogenAttribute(((object)x[ATTRIBUTE_NAME]).ToString ()) == reportedAttribute.Id);
+            StyleNode node = _selectedReport.ReportDefinition.ReportSettingsCollectionNode.FirstOrDefault(x => GetIsogenAttribute(x[ATTRIBUTE_NAME].ToString()) == reportedAttribute.Id);
             if (node != null) {
-                System.Collections.Generic.IList<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.StyleNode> originalAttributes = _selectedReport.ReportDefinition.SortedColumns.ToList();
+                IList<StyleNode> originalAttributes = _selectedReport.ReportDefinition.SortedColumns.ToList();
                 // The remaining columns are moved before the node is taken out, because the
                 // locator is given the list that still holds it.
                 _selectedReport.ReportDefinition.AttributeLocator.RelocateAfterNode(originalAttributes, node);
@@ -370,17 +384,17 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// </summary>
         /// <param name="context">The current context.</param>
         /// <returns>A list of enumerated neutral file attributes.</returns>
-        private System.Collections.Generic.IEnumerable<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> GetPODNeutralFileAttributes(string group, string context) {
-            System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> retVal = new System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>();
-            System.Xml.XmlDocument systemPODXml = new System.Xml.XmlDocument();
-            System.Xml.XmlDocument systemMaterialsXml = new System.Xml.XmlDocument();
+        private IEnumerable<ReportedAttribute> GetPODNeutralFileAttributes(string group, string context) {
+            HashSet<ReportedAttribute> retVal = new HashSet<ReportedAttribute>();
+            XmlDocument systemPODXml = new XmlDocument();
+            XmlDocument systemMaterialsXml = new XmlDocument();
             // Only XmlException is caught during the two loads. Other errors, such as a missing
             // file, propagate to the caller.
             try {
                 systemPODXml.Load(_styleModel.ProjectManagerStyle.ConfigConnection.SystemPODPath);
             }
-            catch (System.Xml.XmlException ex) {
-                _logger.Log(string.Format(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties.Resources.ERROR_READING_SYSTEMPOD, ex.Message), Microsoft.Practices.Prism.Logging.Category.Exception, Microsoft.Practices.Prism.Logging.Priority.None);
+            catch (XmlException ex) {
+                _logger.Log(string.Format(Resources.ERROR_READING_SYSTEMPOD, ex.Message), Category.Exception, Priority.None);
                 // If either file fails to load, no attributes are returned for this context. The
                 // error is logged rather than thrown.
                 return retVal;
@@ -388,8 +402,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             try {
                 systemMaterialsXml.Load(_styleModel.ProjectManagerStyle.ConfigConnection.SystemMaterialManagerPath);
             }
-            catch (System.Xml.XmlException ex) {
-                _logger.Log(string.Format(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties.Resources.ERROR_READING_MATERIALMANAGER, ex.Message), Microsoft.Practices.Prism.Logging.Category.Exception, Microsoft.Practices.Prism.Logging.Priority.None);
+            catch (XmlException ex) {
+                _logger.Log(string.Format(Resources.ERROR_READING_MATERIALMANAGER, ex.Message), Category.Exception, Priority.None);
                 return retVal;
             }
             try {
@@ -398,7 +412,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             catch (Exception ex) {
                 // A failure while reading properties still returns whatever was gathered before
                 // it.
-                _logger.Log(string.Format(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties.Resources.Error_Reading_POD_Properties, context, ex.Message), Microsoft.Practices.Prism.Logging.Category.Exception, Microsoft.Practices.Prism.Logging.Priority.None);
+                _logger.Log(string.Format(Resources.Error_Reading_POD_Properties, context, ex.Message), Category.Exception, Priority.None);
                 return retVal;
             }
             try {
@@ -407,7 +421,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
                 retVal.UnionWith(ReadPodAttributes(systemPODXml, systemMaterialsXml, context, group));
             }
             catch (Exception ex) {
-                _logger.Log(string.Format(Pelrenor.PersonalISOGEN.ISOGENControlPanel.Properties.Resources.Error_Reading_POD_Attributes, context, group, ex.Message), Microsoft.Practices.Prism.Logging.Category.Exception, Microsoft.Practices.Prism.Logging.Priority.None);
+                _logger.Log(string.Format(Resources.Error_Reading_POD_Attributes, context, group, ex.Message), Category.Exception, Priority.None);
                 return retVal;
             }
             return retVal;
@@ -419,22 +433,21 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <param name="systemPODXml">The system POD xml.</param>
         /// <param name="context">The current context.</param>
         /// <returns>An enumerable collection of attributes.</returns>
-        private System.Collections.Generic.IEnumerable<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> ReadPodProperties(System.Xml.XmlDocument systemPODXml, string context) {
-            System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> retVal = new System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>();
+        private IEnumerable<ReportedAttribute> ReadPodProperties(XmlDocument systemPODXml, string context) {
+            HashSet<ReportedAttribute> retVal = new HashSet<ReportedAttribute>();
             // The context is upper-cased and trimmed to form the element name, so a context that
             // is not a valid XML name makes SelectNodes throw. That exception is caught and logged
             // by the caller.
-            System.Xml.XmlNodeList propertySets = systemPODXml.SelectNodes(XPATH_CONTEXT_PROPERTIES_1 + context.ToUpperInvariant().Trim() + XPATH_CONTEXT_PROPERTIES_2);
-            System.Xml.XmlNode att;
-            foreach (System.Xml.XmlNode attributeSetEntry in propertySets) {
+            XmlNodeList propertySets = systemPODXml.SelectNodes(XPATH_CONTEXT_PROPERTIES_1 + context.ToUpperInvariant().Trim() + XPATH_CONTEXT_PROPERTIES_2);
+            XmlNode att;
+            foreach (XmlNode attributeSetEntry in propertySets) {
                 att = attributeSetEntry.Attributes.GetNamedItem(XML_ATT_VISIBLE);
                 // An entry is hidden only when Visible is exactly "False". A missing Visible
                 // attribute, or any other casing or value, counts as visible.
-                if (((att == null) 
-                            || (att.Value != XML_FALSE))) {
+                if (att == null || att.Value != XML_FALSE) {
                     att = attributeSetEntry.Attributes.GetNamedItem(XML_ATT_NAME);
-                    if ((att != null)) {
-                        retVal.Add(new Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute(_styleModel, att.Value, context, _selectedReport.ReportDefinition));
+                    if (att != null) {
+                        retVal.Add(new ReportedAttribute(_styleModel, att.Value, context, _selectedReport.ReportDefinition));
                     }
                 }
             }
@@ -447,31 +460,30 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <param name="systemPODXml">The system POD xml.</param>
         /// <param name="context">The current context.</param>
         /// <returns>An enumerable collection of attributes.</returns>
-        private System.Collections.Generic.IEnumerable<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> ReadPodAttributes(System.Xml.XmlDocument systemPODXml, System.Xml.XmlDocument systemMaterialsXml, string context, string group) {
-            System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute> retVal = new System.Collections.Generic.HashSet<Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute>();
-            MaterialDataNet.MaterialData materialsConfig = new MaterialDataNet.MaterialData();
+        private IEnumerable<ReportedAttribute> ReadPodAttributes(XmlDocument systemPODXml, XmlDocument systemMaterialsXml, string context, string group) {
+            HashSet<ReportedAttribute> retVal = new HashSet<ReportedAttribute>();
+            MaterialData materialsConfig = new MaterialData();
             // Material and Component contexts are expanded through the component groups from the
             // material data. Any other context is looked up directly as a context list.
-            if (((context == POD_CONTEXT_MATERIAL) 
-                        || (context == POD_CONTEXT_COMPONENT))) {
+            if (context == POD_CONTEXT_MATERIAL || context == POD_CONTEXT_COMPONENT) {
                 // Material context reads names from the material manager XML, and Component
                 // context reads them from the POD XML.
-                System.Xml.XmlDocument systems = (context == POD_CONTEXT_MATERIAL) ? systemMaterialsXml : systemPODXml;
+                XmlDocument systems = (context == POD_CONTEXT_MATERIAL) ? systemMaterialsXml : systemPODXml;
                 if (group == POD_GROUP_DEFAULT)
                 {
-                    foreach (MaterialDataNet.ComponentGroup currComponentGroup in materialsConfig.ComponentGroups)
+                    foreach (ComponentGroup currComponentGroup in materialsConfig.ComponentGroups)
                     {
                         // In the Default group, the Symbols and EndPreparations groups and the
                         // fitting-washer class are skipped.
-                        if (((currComponentGroup.Name != POD_GROUP_SYMBOLS) 
-                            && ((currComponentGroup.Name != POD_GROUP_ENDPREPS) 
-                                && (currComponentGroup.ComponentTypeClass != MaterialDataNet.ComponentGroup.ComponentTypeClasses.FittingWasher))))
+                        if (currComponentGroup.Name != POD_GROUP_SYMBOLS
+                            && currComponentGroup.Name != POD_GROUP_ENDPREPS
+                            && currComponentGroup.ComponentTypeClass != ComponentGroup.ComponentTypeClasses.FittingWasher)
                         {
-                            foreach (MaterialDataNet.ComponentType currComponentType in currComponentGroup.ComponentTypes)
+                            foreach (ComponentType currComponentType in currComponentGroup.ComponentTypes)
                             {
                                 foreach (string attributeName in ReadPODAttributeNames(systems, currComponentType.Name))
                                 {
-                                    retVal.Add(new Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute(_styleModel, attributeName, context, _selectedReport.ReportDefinition));
+                                    retVal.Add(new ReportedAttribute(_styleModel, attributeName, context, _selectedReport.ReportDefinition));
                                 }
                             }
                         }
@@ -480,13 +492,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
                 else {
                     // The indexer lookup by name assumes the group exists. What happens if it
                     // doesn't depends on MaterialData and is not handled here.
-                    MaterialDataNet.ComponentGroup currComponentGroup = materialsConfig.ComponentGroups[group];
-                    foreach (MaterialDataNet.ComponentType currComponentType in currComponentGroup.ComponentTypes) {
+                    ComponentGroup currComponentGroup = materialsConfig.ComponentGroups[group];
+                    foreach (ComponentType currComponentType in currComponentGroup.ComponentTypes) {
                         // Only component types with bit 0x2 set in Flag are included. For example,
                         // flags of 3 and 2 pass, while 1 and 4 do not.
-                        if ((((int)currComponentType.Flag & 0x2) == 0x2)) {
+                        if (((int)currComponentType.Flag & 0x2) == 0x2) {
                             foreach (string attributeName in ReadPODAttributeNames(systems, currComponentType.Name)) {
-                                retVal.Add(new Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute(_styleModel, attributeName, context, _selectedReport.ReportDefinition));
+                                retVal.Add(new ReportedAttribute(_styleModel, attributeName, context, _selectedReport.ReportDefinition));
                             }
                         }
                     }
@@ -494,7 +506,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             }
             else {
                 foreach (string attributeName in ReadPODAttributeNames(systemPODXml, context)) {
-                    retVal.Add(new Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models.ReportedAttribute(_styleModel, attributeName, context, _selectedReport.ReportDefinition));
+                    retVal.Add(new ReportedAttribute(_styleModel, attributeName, context, _selectedReport.ReportDefinition));
                 }
             }
             return retVal;
@@ -506,33 +518,30 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// <param name="systemXml">The system xml document.</param>
         /// <param name="podContext">The current context.</param>
         /// <returns>A list of string attribute names.</returns>
-        private static System.Collections.Generic.IEnumerable<string> ReadPODAttributeNames(System.Xml.XmlDocument systemXml, string podContext) {
-            System.Collections.Generic.List<string> retVal = new System.Collections.Generic.List<string>();
+        private static IEnumerable<string> ReadPODAttributeNames(XmlDocument systemXml, string podContext) {
+            List<string> retVal = new List<string>();
             // podContext is inserted into the XPath predicate without quotes. A missing list gives
             // an empty result, but text that does not form a valid XPath throws.
-            System.Xml.XmlNode attList = systemXml.SelectSingleNode(("//ALIAS-ATTRIBUTE-SET/CONTEXT-NAMES/LIST[" 
-                            + (podContext + "]/ATTRIBUTES")));
-            if ((attList == null)) {
+            XmlNode attList = systemXml.SelectSingleNode("//ALIAS-ATTRIBUTE-SET/CONTEXT-NAMES/LIST[" + podContext + "]/ATTRIBUTES");
+            if (attList == null) {
                 return retVal;
             }
-            foreach (System.Xml.XmlNode att in attList.ChildNodes) {
+            foreach (XmlNode att in attList.ChildNodes) {
                 // A GROUP child points by name to a CONTEXT-GROUPS entry, whose ATTRIBUTE children
                 // are added. ATTRIBUTE children are added directly. Any other child is ignored.
-                if ((att.Name == "GROUP")) {
-                    if ((att.FirstChild != null)) {
+                if (att.Name == "GROUP") {
+                    if (att.FirstChild != null) {
                         // The group name is trimmed and placed inside single quotes, so a name
                         // containing an apostrophe breaks the expression.
-                        System.Xml.XmlNodeList attSet = systemXml.SelectNodes(("//ALIAS-ATTRIBUTE-SET/CONTEXT-GROUPS/GROUP[@Name=\'" 
-                                        + (att.FirstChild.Value.Trim() + "\']/ATTRIBUTE")));
-                        System.Xml.XmlNode a = null;
-                        foreach (System.Xml.XmlNode attributeSetEntry in attSet) {
+                        XmlNodeList attSet = systemXml.SelectNodes("//ALIAS-ATTRIBUTE-SET/CONTEXT-GROUPS/GROUP[@Name='" + att.FirstChild.Value.Trim() + "']/ATTRIBUTE");
+                        XmlNode a = null;
+                        foreach (XmlNode attributeSetEntry in attSet) {
                             a = attributeSetEntry.Attributes.GetNamedItem(XML_ATT_VISIBLE);
                             // The visibility rule is the same as in ReadPodProperties: only an
                             // exact "False" hides an entry.
-                            if (((a == null) 
-                                        || (a.Value != XML_FALSE))) {
+                            if (a == null || a.Value != XML_FALSE) {
                                 a = attributeSetEntry.Attributes.GetNamedItem(XML_ATT_NAME);
-                                if ((a != null)) {
+                                if (a != null) {
                                     // Names are kept in a list, so duplicates reach the caller,
                                     // which collapses them only through its set of
                                     // ReportedAttribute.
@@ -541,12 +550,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
                             }
                         }
                     }
-                } else if ((att.Name == "ATTRIBUTE")) {
-                    System.Xml.XmlNode a = att.Attributes.GetNamedItem(XML_ATT_VISIBLE);
-                    if (((a == null) 
-                                || (a.Value != XML_FALSE))) {
+                } else if (att.Name == "ATTRIBUTE") {
+                    XmlNode a = att.Attributes.GetNamedItem(XML_ATT_VISIBLE);
+                    if (a == null || a.Value != XML_FALSE) {
                         a = att.Attributes.GetNamedItem(XML_ATT_NAME);
-                        if ((a != null)) {
+                        if (a != null) {
                             retVal.Add(a.Value);
                         }
                     }
@@ -559,33 +567,31 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     /// <summary>
     /// A factory class that provides a means of creation for instances of ReportAttributesGep.
     /// </summary>
-    [Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.GenericOptionGroupEditProviderExportAttribute(2147483547)]
-    public class ReportAttributesGep : Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IGenericOptionGroupEditProvider, Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IOptionGroupEditProvider, Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IGenericEditProvider {
+    [GenericOptionGroupEditProviderExport(Int32.MaxValue - 100)]
+    public class ReportAttributesGep : IGenericOptionGroupEditProvider, IOptionGroupEditProvider, IGenericEditProvider {
         
-        public Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Search.ISearchData GetSearchData(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup group) {
+        public ISearchData GetSearchData(IDisplayGroup group) {
             return null;
         }
         
-        public bool Supports(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup group) {
-            int test = int.MinValue;
+        public bool Supports(IDisplayGroup group) {
             // The same test as NeutralFileReportAttributesGep.Supports, except the name check is
             // negated, so a NeutralReportFile report is never handled here.
-            bool retVal = ((group.Displayables.Count == 1) 
-                        && (group.Displayables[0] is Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Report) 
-                        && (!int.TryParse(group.Identifier, out test)) 
-                        && !(((Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Report)(group.Displayables[0])).ReportDefinition.Name.Equals("NeutralReportFile", StringComparison.OrdinalIgnoreCase)));
-            return retVal;
+            return group.Displayables.Count == 1
+                        && group.Displayables[0] is Report
+                        && !int.TryParse(group.Identifier, out _)
+                        && !((Report)group.Displayables[0]).ReportDefinition.Name.Equals("NeutralReportFile", StringComparison.OrdinalIgnoreCase);
         }
         
-        public System.Windows.FrameworkElement GetViewInstance(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.IDisplayGroup group) {
-            Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.ReportAttributesGepV view = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.ReportAttributesGepV>();
-            Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.ReportAttributesGepVm viewModel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders.ReportAttributesGepVm>();
+        public System.Windows.FrameworkElement GetViewInstance(IDisplayGroup group) {
+            ReportAttributesGepV view = ServiceLocator.Current.GetInstance<ReportAttributesGepV>();
+            ReportAttributesGepVm viewModel = ServiceLocator.Current.GetInstance<ReportAttributesGepVm>();
             viewModel.Group = group;
             view.DataContext = viewModel;
             return view;
         }
         
-        public bool Supports(Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.IDisplayable option) {
+        public bool Supports(IDisplayable option) {
             return false;
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the MaterialDataNet library (the material manager's component groups): written from
-// this project's callers (src/EditProviders/Panel.cs).
+// this project's callers (src/EditProviders/ReportAttributesGep.cs).
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
