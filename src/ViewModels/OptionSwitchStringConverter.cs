@@ -11,9 +11,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
     /// </summary>
     /// 
     [ValueConversion(typeof(StylePropertyDescriptor), typeof(String))]
-    class OptionSwtichStringConvertor : MarkupExtension, IValueConverter
+    class OptionSwitchStringConverter : MarkupExtension, IValueConverter
     {
-        public OptionSwtichStringConvertor()
+        public OptionSwitchStringConverter()
         {
         }
 
