@@ -42,16 +42,16 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                 // CodeBase is a file URI, so the scheme prefix is stripped to get a path;
                 // "Modules" under the assembly folder holds the plug-in assemblies.
                 var directory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", "")), "Modules");
-                aggregateCatalog.Catalogs.Add(new DirectoryCatalog(@directory));
+                aggregateCatalog.Catalogs.Add(new DirectoryCatalog(directory));
             }
             catch (ReflectionTypeLoadException ex)
             {
-                var sb = ex.Message;
+                var message = ex.Message;
                 foreach (var exSub in ex.LoaderExceptions)
                 {
-                    sb = sb + "\n" + exSub.Message;
+                    message = message + "\n" + exSub.Message;
                 }
-                MessageBox.Show(sb);
+                MessageBox.Show(message);
             }
             catch (DirectoryNotFoundException)
             {

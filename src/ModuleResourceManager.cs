@@ -19,8 +19,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
         private readonly IEventAggregator _eventAggregator;
         private readonly ReadOnlyCollection<Uri> _applicationResourceUris;
-        private readonly List<ResourceDictionary> _currentlyloadedAppResources;
-        private readonly List<ResourceDictionary> _currentlyloadedThemeResources;
+        private readonly List<ResourceDictionary> _currentlyLoadedAppResources;
+        private readonly List<ResourceDictionary> _currentlyLoadedThemeResources;
         private readonly List<ITheme> _registeredThemes;
 
         #endregion // Private members
@@ -44,8 +44,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
         {
             _eventAggregator = eventAggregator;
             _registeredThemes = new List<ITheme>();
-            _currentlyloadedThemeResources = new List<ResourceDictionary>();
-            _currentlyloadedAppResources = new List<ResourceDictionary>();
+            _currentlyLoadedThemeResources = new List<ResourceDictionary>();
+            _currentlyLoadedAppResources = new List<ResourceDictionary>();
 
             // Merged in this order, so later entries override keys in earlier ones.
             _applicationResourceUris = new ReadOnlyCollection<Uri>(
@@ -97,7 +97,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
         private void LoadApplicationResources()
         {
-            LoadResources(_applicationResourceUris, _currentlyloadedAppResources);
+            LoadResources(_applicationResourceUris, _currentlyLoadedAppResources);
         }
 
         /// <summary>
@@ -135,8 +135,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
         private void ClearApplicationResources()
         {
-            _currentlyloadedAppResources.ForEach(x => { Application.Current.Resources.MergedDictionaries.Remove(x); });
-            _currentlyloadedAppResources.Clear();
+            _currentlyLoadedAppResources.ForEach(x => { Application.Current.Resources.MergedDictionaries.Remove(x); });
+            _currentlyLoadedAppResources.Clear();
         }
 
         private void LoadThemeResources(ITheme theme)
@@ -145,13 +145,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             // get loaded and recorded again. Otherwise they would count as already owned and be
             // skipped.
             ClearCurrentThemeResources();
-            LoadResources(theme.ResouceUris, _currentlyloadedThemeResources);
+            LoadResources(theme.ResourceUris, _currentlyLoadedThemeResources);
         }
 
         private void ClearCurrentThemeResources()
         {
-            _currentlyloadedThemeResources.ForEach(x => { Application.Current.Resources.MergedDictionaries.Remove(x); });
-            _currentlyloadedThemeResources.Clear();
+            _currentlyLoadedThemeResources.ForEach(x => { Application.Current.Resources.MergedDictionaries.Remove(x); });
+            _currentlyLoadedThemeResources.Clear();
         }
 
         private static bool ContainsResource(IEnumerable<ResourceDictionary> dictionaries, Uri sourceUri)

@@ -107,7 +107,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
             }
 
         }
-        public Drawing UnspecfiedImage
+        public Drawing UnspecifiedImage
         {
             get { return _imageService.GetImage("Unspecified"); }
         }

@@ -372,8 +372,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
                     _isogenFilesPaths[dataFiles[i].FileType] = style.ReplaceMacrosWithStrings(dataFiles[i].FilePath);
                 }
 
-                dynamic detSkch = style.OpenPropertySection("Supplementary.DetailSketches");
-                _detailSketchesPath = style.ReplaceMacrosWithStrings(detSkch.Path);
+                dynamic detailSketches = style.OpenPropertySection("Supplementary.DetailSketches");
+                _detailSketchesPath = style.ReplaceMacrosWithStrings(detailSketches.Path);
             }
 
             public static StylePaths GetPaths(Style style)
@@ -392,8 +392,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
                     dataFiles[i].FilePath = _isogenFilesPaths[dataFiles[i].FileType];
                 }
 
-                dynamic cracSkch = style.OpenPropertySection("Supplementary.DetailSketches");
-                cracSkch.Path = _detailSketchesPath;
+                dynamic detailSketches = style.OpenPropertySection("Supplementary.DetailSketches");
+                detailSketches.Path = _detailSketchesPath;
             }
         }
 

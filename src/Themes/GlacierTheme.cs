@@ -7,13 +7,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Themes
 	[ExcludeFromCodeCoverage]
 	class GlacierTheme : ITheme
 	{
-		private readonly ReadOnlyCollection<Uri> _resouceUris;
+		private readonly ReadOnlyCollection<Uri> _resourceUris;
 
 		public GlacierTheme()
 		{
 			// Order matters: later dictionaries override keys of earlier ones when merged, so the
 			// toolkit bases come first, then the Glacier brushes.
-			_resouceUris = new ReadOnlyCollection<Uri>(
+			_resourceUris = new ReadOnlyCollection<Uri>(
 				new[]
 				{
 				new Uri("/Pelrenor.UX.WPF.Toolkit;component/Themes/Pelrenor.UX.WPF.Toolkit.xaml", UriKind.Relative),
@@ -37,9 +37,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Themes
 			get { return "Glacier"; }
 		}
 
-		public ReadOnlyCollection<Uri> ResouceUris
+		public ReadOnlyCollection<Uri> ResourceUris
 		{
-			get { return _resouceUris; }
+			get { return _resourceUris; }
 		}
 	}
 }

@@ -10,6 +10,6 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Themes
         /// <summary>
         /// Resource dictionaries that together make up the theme.
         /// </summary>
-        ReadOnlyCollection<Uri> ResouceUris { get; }
+        ReadOnlyCollection<Uri> ResourceUris { get; }
     }
 }

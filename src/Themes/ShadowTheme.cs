@@ -7,13 +7,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Themes
 	[ExcludeFromCodeCoverage]
 	class ShadowTheme : ITheme
 	{
-		private readonly ReadOnlyCollection<Uri> _resouceUris;
+		private readonly ReadOnlyCollection<Uri> _resourceUris;
 
 		public ShadowTheme()
 		{
 			// Order matters: later dictionaries override keys of earlier ones when merged, so the
 			// toolkit bases come first and the Shadow brushes and theme last.
-			_resouceUris = new ReadOnlyCollection<Uri>(
+			_resourceUris = new ReadOnlyCollection<Uri>(
 				new[]
 				{
 				new Uri("/Pelrenor.UX.WPF.Toolkit;component/Themes/Pelrenor.UX.WPF.Toolkit.xaml", UriKind.Relative),
@@ -38,9 +38,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Themes
 			get { return "Shadow"; }
 		}
 
-		public ReadOnlyCollection<Uri> ResouceUris
+		public ReadOnlyCollection<Uri> ResourceUris
 		{
-			get { return _resouceUris; }
+			get { return _resourceUris; }
 		}
 	}
 }
