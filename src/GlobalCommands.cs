@@ -206,7 +206,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             var styleModel = styleService.Current;
             // This new Style is what handlers receive and what gets written. The model's
             // TemplatePath is left unchanged, so a later Save still writes to the original file.
-            var currentStyle = new global::Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling.Style(
+            var currentStyle = new Style(
                 styleModel.ProjectManagerStyle);
 
             var saveFileDialog = new SaveFileDialog() 
@@ -311,7 +311,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             aboutBox.ProductName = attr.Product;
             aboutBox.ReleaseName = appInfo.Release;
 
-            System.Diagnostics.FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+            FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             aboutBox.VersionNumber = string.Format("{0:00}.{1:00}.{2:00}.{3:0000}", fvi.FileMajorPart, fvi.FileMinorPart,
                                                     fvi.FileBuildPart, fvi.FilePrivatePart);
 
@@ -379,7 +379,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
             // Get the Displayables for all 4 groups.
             HashSet<IDisplayable> currentGroup = GetDisplayablesForCurrent(navigationService, navigationHierarchyService);
-            HashSet<IDisplayable> chageGroup = GetDisplayablesForChanges(navigationHierarchyService, styleService);
+            HashSet<IDisplayable> changesGroup = GetDisplayablesForChanges(navigationHierarchyService, styleService);
 
             // All the A-text in the  hierarchy.
             HashSet<IDisplayable> allATextGroup = new HashSet<IDisplayable>();
@@ -392,38 +392,38 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
             // The last argument true selects export mode; the import path builds the same view
             // model with false.
-            var exportFragementVM = new ExportFragmentViewModel(
+            var exportFragmentViewModel = new ExportFragmentViewModel(
                 styleService.Current.ProjectManagerStyle, 
                 Resources.ExportFragmentDialog_ExportStyleFragment, 
                 "755629.htm", // merged help topic - Export dialog
                 true);
 
             // Set the Displayables on the VM.
-            exportFragementVM.AddExportGroup(Resources.ExportFragment_CurrentGroup, currentGroup, true);
+            exportFragmentViewModel.AddExportGroup(Resources.ExportFragment_CurrentGroup, currentGroup, true);
             // Only the Current group is preselected; the other three groups start cleared.
-            exportFragementVM.AddExportGroup(Resources.ExportFragment_ChangesGroup, chageGroup, false);
+            exportFragmentViewModel.AddExportGroup(Resources.ExportFragment_ChangesGroup, changesGroup, false);
 
             // Note that the order is important.  Reports and A-Text both
             // need module classes, so if they are selected, select the modules
             // as well.
-            exportFragementVM.AddExportGroup(Resources.ExportFragment_AllATextGroup, allATextGroup, false);
-            exportFragementVM.AddExportGroup(Resources.ExportFragment_AllReportsGroup, allReportsGroup, false);
+            exportFragmentViewModel.AddExportGroup(Resources.ExportFragment_AllATextGroup, allATextGroup, false);
+            exportFragmentViewModel.AddExportGroup(Resources.ExportFragment_AllReportsGroup, allReportsGroup, false);
 
             // Raise the exportStyleFragmentInteractionRequest.
-            ExportStyleFragmentInteractionRequest.Raise(new Notification{ Content = exportFragementVM});
+            ExportStyleFragmentInteractionRequest.Raise(new Notification{ Content = exportFragmentViewModel});
             // ExportSucceeded has three states: true reports the exported path, false reports a
             // warning, and null (dialog closed without exporting) reports nothing.
-            if (exportFragementVM.ExportSucceeded == true)
+            if (exportFragmentViewModel.ExportSucceeded == true)
             {
-                string successMsg = Resources.ExportFragment_ExportedTo + exportFragementVM.Path;
-                SimpleMessage amsg = new SimpleMessage(ErrorLevel.Information, successMsg, "");
-                messageReporter.ReportMessage(amsg);
+                string successMsg = Resources.ExportFragment_ExportedTo + exportFragmentViewModel.Path;
+                SimpleMessage message = new SimpleMessage(ErrorLevel.Information, successMsg, "");
+                messageReporter.ReportMessage(message);
             }
-            else if (exportFragementVM.ExportSucceeded == false)
+            else if (exportFragmentViewModel.ExportSucceeded == false)
             {
-                string successMsg = Resources.ExportFragment_ExportFailed;
-                SimpleMessage amsg = new SimpleMessage(ErrorLevel.Warning, successMsg, "");
-                messageReporter.ReportMessage(amsg);
+                string failMsg = Resources.ExportFragment_ExportFailed;
+                SimpleMessage message = new SimpleMessage(ErrorLevel.Warning, failMsg, "");
+                messageReporter.ReportMessage(message);
             }
         }
 
@@ -543,7 +543,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
             // The import always targets the style that was current when the command started,
             // captured before any dialog opened.
-            bool suceeded = styleModel.ProjectManagerStyle.ImportStyleFragment(fragmentPath, logFileName);
+            bool succeeded = styleModel.ProjectManagerStyle.ImportStyleFragment(fragmentPath, logFileName);
 
             // Equality with the chosen file marks a direct fragment import. Otherwise fragmentPath
             // is the temp file the dialog wrote, and it is deleted once the import has run.
@@ -551,7 +551,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             {
                 // Importing the whole fragment
                 ReportStatus(
-                    suceeded,
+                    succeeded,
                     Resources.ImportFragmentSuccess,
                     Resources.ImportFragmentFailure,
                     string.Format(Resources.ImportFailure_Detail, logFileName));
@@ -562,7 +562,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                 File.Delete(fragmentPath);
 
                 ReportStatus(
-                    suceeded,
+                    succeeded,
                     Resources.ImportSettingsSuccess,
                     Resources.ImportSettingsFailure,
                     string.Format(Resources.ImportFailure_Detail, logFileName));
@@ -574,10 +574,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
         /// </summary>
         internal static Style CreateTempStyleForImport(IStyleModel styleModel, string importFilePath)
         {
-            Style currentStyle = styleModel.ProjectManagerStyle;
-            Style importOptionsStyle = new global::Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling.Style(currentStyle.ConfigConnection, importFilePath, styleModel.AttributeMapContext);
-
-            return importOptionsStyle;
+            return new Style(styleModel.ProjectManagerStyle.ConfigConnection, importFilePath, styleModel.AttributeMapContext);
         }
 
         private static void ReportStatus(bool succeeded, string successMsg, string failMsg, string failDetail)
@@ -646,7 +643,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                 (d) =>
                 {
                     // Exclude the fixed_report_files settings
-                    if (d is Report && d.PMObject == "Supplementary.ReportFiles")
+                    if (d is Report && d.PMObject == ReportDefinition.ReportFilesPath)
                         return false;
 
                     // Exclude alternative_text groups.  We process the A-Text groups separately,
@@ -708,7 +705,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                 (d) =>
                 {
                     // Exclude the fixed_report_files settings
-                    if (d is Report && d.PMObject == "Supplementary.ReportFiles")
+                    if (d is Report && d.PMObject == ReportDefinition.ReportFilesPath)
                         return false;
 
                     // Filter out anything alternative_text
@@ -741,7 +738,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
 
         /// <summary>
         /// Returns true if the given object has a parent report, or if the parent
-        /// report is the navigation heirarch itself.
+        /// report is the navigation hierarchy itself.
         /// </summary>
         /// <remarks>
         /// This structure is because reports aren't parented to grouping objects.
@@ -749,20 +746,20 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
         private bool HasReportAncestor(dynamic d)
         {
             // Declare the function to help with binding problems on recursion.
-            Func<dynamic, bool> HascheckParent = null;
+            Func<dynamic, bool> hasReportParent = null;
 
             // The delegate is declared null first so the lambda can call itself. It walks Parent
             // links upward and returns true at the first Report ancestor. It returns false at the
             // NavigationHierarchy root, at a null Parent, or when the object has no Parent member
             // at all.
-            HascheckParent = (dynamic o) =>
+            hasReportParent = (dynamic o) =>
             {
                 // A dynamic Parent lookup on a type without that member throws
                 // RuntimeBinderException, which is caught below and treated as having no report
                 // ancestor.
                 try
                 {
-                    // The NavigationHierarch can't have a parent, and return null for
+                    // The NavigationHierarchy can't have a parent, and return null for
                     // the following link.
                     if (o is NavigationHierarchy)
                         return false;
@@ -779,7 +776,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                         return true;
 
                     // Otherwise, recursively check the parent.
-                    if (HascheckParent(parent))
+                    if (hasReportParent(parent))
                         return true;
 
                     return false;
@@ -793,7 +790,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                 }
             };
 
-            return HascheckParent(d);
+            return hasReportParent(d);
         }
         #endregion
     }

@@ -331,29 +331,29 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                         // A drop over no item appends at the end. -1 has no fraction, so the
                         // rounding step leaves it unchanged.
                         if (index == -1) index = sortedList.Count;
-                        var navStateSvc = (INavigationStateService)ServiceLocator.Current.GetInstance(typeof(INavigationStateService));
-                        Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation.Report _selectedReport = navStateSvc.SelectedReport;
-                        if (_selectedReport != null)
+                        var navStateSvc = ServiceLocator.Current.GetInstance<INavigationStateService>();
+                        var selectedReport = navStateSvc.SelectedReport;
+                        if (selectedReport != null)
                         {
                             ReportAttributeLocator locator = null;
                             // Neutral reports keep a locator per report group and use the selected
                             // group's locator. Other reports use the definition's own.
-                            if (_selectedReport.ReportDefinition.IsNeutralReport)
+                            if (selectedReport.ReportDefinition.IsNeutralReport)
                             {
-                                locator = _selectedReport.ReportDefinition.ReportGroups.SelectedGroup.AttributeLocator;
+                                locator = selectedReport.ReportDefinition.ReportGroups.SelectedGroup.AttributeLocator;
                             }
                             else
                             {
-                                locator = _selectedReport.ReportDefinition.AttributeLocator;
+                                locator = selectedReport.ReportDefinition.AttributeLocator;
                             }
 
                             if (locator != null)
                             {
                                 locator.RelocateItems(sortedList, sourceIndex, (int)index);
-                                if (_selectedReport.ReportDefinition.IsNeutralReport)
+                                if (selectedReport.ReportDefinition.IsNeutralReport)
                                 {
                                     // Neutral report groups are also told that their data changed.
-                                    _selectedReport.ReportDefinition.ReportGroups.SelectedGroup.DataChanged(true, true);
+                                    selectedReport.ReportDefinition.ReportGroups.SelectedGroup.DataChanged(true, true);
                                 }
                             }
                         }
@@ -388,11 +388,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
                     // Bounds are taken in the item's own space and mapped to list coordinates to
                     // match mousePos.
                     var itemBounds = VisualTreeHelper.GetDescendantBounds(item);
-                    var itemBounds2 = transform.TransformBounds(itemBounds);
+                    var itemBoundsInList = transform.TransformBounds(itemBounds);
 
-                    if (itemBounds2.Contains(mousePos))
+                    if (itemBoundsInList.Contains(mousePos))
                     {
-                        result = i + ((mousePos.X - itemBounds2.Left) / itemBounds2.Width);
+                        result = i + ((mousePos.X - itemBoundsInList.Left) / itemBoundsInList.Width);
                         break;
                     }
                 }
