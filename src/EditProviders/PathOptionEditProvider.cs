@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation;
@@ -11,7 +12,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
     /// The same export value as the numeric provider; the two never overlap, since this one takes
     /// only path options.
     /// </summary>
-    [GenericOptionEditProviderExport(2147483547)]
+    [GenericOptionEditProviderExport(Int32.MaxValue - 100)]
     class PathOptionEditProvider : IGenericOptionEditProvider
     {
         #region Constructor

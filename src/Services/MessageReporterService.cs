@@ -234,9 +234,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
             var errorLevel = GetErrorLevel(category, priority);
 
             // The result is true when the mapped level has either error flag set.
-            var isReportLevel = (errorLevel & (ErrorLevel.UserError | ErrorLevel.SystemError)) != 0;
-
-            return isReportLevel;
+            return (errorLevel & (ErrorLevel.UserError | ErrorLevel.SystemError)) != 0;
         }
 
         private bool ShouldWriteMessageToLog(Category category, Priority priority)
@@ -248,9 +246,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
         {
             // This is a bitwise overlap, so a combined level is logged if any one of its flags is
             // in LogLevel.
-            var isInLoggingLevel = (messageErrorLevel & LogLevel) != 0;
-
-            return isInLoggingLevel;
+            return (messageErrorLevel & LogLevel) != 0;
         }
 
         private static void WriteLineToStream(StreamWriter logWriter, Category category, Priority priority, string message)
@@ -263,7 +259,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
                 output += " (" + priority + ")";
             }
 
-            ; logWriter.WriteLine(output + ": " + message);
+            logWriter.WriteLine(output + ": " + message);
         }
 
         /// <summary>

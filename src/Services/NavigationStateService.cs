@@ -280,7 +280,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
                         // _selectedGroup is null here and the Parent access throws.
                         if (_selectedCategory != _selectedGroup.Parent)
                         {
-                            _selectedCategory = _selectedGroup.Parent as Category;;
+                            _selectedCategory = _selectedGroup.Parent as Category;
                             categoryChanged = true;
                         }
                     }
@@ -512,8 +512,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
         /// </summary>
         private void AddSearchResultsToHierarchy(string rawText, List<SearchResultsPane> resultPanes)
         {
-            SearchResultsCategory cat;
-            cat = SearchCategory;
+            SearchResultsCategory cat = SearchCategory;
             if (cat == null)
                 cat = new SearchResultsCategory("Search Results", _navigationRoot);
             Group newGroup = cat.AddSearchResults(rawText, resultPanes);
