@@ -49,8 +49,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
     /// <summary>
     /// NonShared gives each resolved view its own view model, so option rows never share state.
     /// </summary>
-    [System.ComponentModel.Composition.PartCreationPolicy( CreationPolicy.NonShared )]
-    [System.ComponentModel.Composition.Export]
+    [PartCreationPolicy( CreationPolicy.NonShared )]
+    [Export]
     internal class CheckBoxOptionEditProviderViewModel : BindableBase
     {
         private string _displayName;

@@ -41,9 +41,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
             StyleProperty property = option.DisplayableItem as StyleProperty;
             // All three conditions must hold: a StyleProperty, validated against predefined
             // defaults, and of Int data type.
-            bool result = ( property != null && property.Descriptor.ValidationType == ValidValuesTypes.Defaults
-                            && property.Descriptor.DataType == StyleConfigurationProperty.DataTypes.Int );
-            return result;
+            return ( property != null && property.Descriptor.ValidationType == ValidValuesTypes.Defaults
+                     && property.Descriptor.DataType == StyleConfigurationProperty.DataTypes.Int );
         }
     }
 

@@ -17,15 +17,15 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
     {
         public FrameworkElement GetViewInstance( IDisplayGroup group )
         {
-            var view = (FrameworkElement)ServiceLocator.Current.GetInstance( typeof( EditProviders.ExpanderGroupEditProviderView ) );
-            var viewModel = (EditProviders.ExpanderGroupEditProviderViewModel)view.DataContext;
+            var view = (FrameworkElement)ServiceLocator.Current.GetInstance( typeof( ExpanderGroupEditProviderView ) );
+            var viewModel = (ExpanderGroupEditProviderViewModel)view.DataContext;
             // The displayables are copied into a new collection, so later changes to the group are
             // not reflected.
             viewModel.Options = new ObservableCollection<IDisplayable>(group.Displayables);
             return view;
         }
 
-        public bool Supports( IDisplayable propertyName )
+        public bool Supports( IDisplayable option )
         {
             return true;
         }

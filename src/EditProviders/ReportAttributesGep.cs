@@ -25,7 +25,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     /// A factory class that provides a means of creation for instances of NeutralFileReportAttributesGep.
     /// </summary>
     [GenericOptionGroupEditProviderExport(Int32.MaxValue - 100)]
-    public class NeutralFileReportAttributesGep : IGenericOptionGroupEditProvider, IOptionGroupEditProvider, IGenericEditProvider {
+    public class NeutralFileReportAttributesGep : IGenericOptionGroupEditProvider {
         
         public ISearchData GetSearchData(IDisplayGroup group) {
             return null;
@@ -38,7 +38,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             return group.Displayables.Count == 1
                         && group.Displayables[0] is Report
                         && !int.TryParse(group.Identifier, out _)
-                        && ((Report)group.Displayables[0]).ReportDefinition.Name.Equals("NeutralReportFile", StringComparison.OrdinalIgnoreCase);
+                        && ((Report)group.Displayables[0]).ReportDefinition.Name.Equals(ReportDefinition.NeutralReportName, StringComparison.OrdinalIgnoreCase);
         }
         
         public System.Windows.FrameworkElement GetViewInstance(IDisplayGroup group) {
@@ -205,9 +205,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     [Export]
     internal class NeutralFileReportAttributesGepVm : ReportAttributesGepVmBase {
         
-        private const string XPATH_CONTEXT_PROPERTIES_1 = "//ALIAS-ATTRIBUTE-SET/CONTEXT-PROPERTIES/";
+        private const string XPATH_CONTEXT_PROPERTIES_PREFIX = "//ALIAS-ATTRIBUTE-SET/CONTEXT-PROPERTIES/";
         
-        private const string XPATH_CONTEXT_PROPERTIES_2 = "/PROPERTIES/PROPERTY";
+        private const string XPATH_CONTEXT_PROPERTIES_SUFFIX = "/PROPERTIES/PROPERTY";
         
         private const string XML_ATT_NAME = "Name";
         
@@ -250,38 +250,38 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
         /// </summary>
         /// <returns>An enumerable list of attributes that may be in the report.</returns>
         protected override IEnumerable<ReportedAttribute> GenerateAttributes() {
-            HashSet<ReportedAttribute> attribs;
+            HashSet<ReportedAttribute> attributes;
             // A non-empty identifier means the group names one POD context, so only that context's
             // attributes are listed. An empty identifier means the report's own list of attribute
             // names is used instead.
             if (Group.Identifier.Length > 0) {
-                attribs = new HashSet<ReportedAttribute>(GetPODNeutralFileAttributes(POD_GROUP_DEFAULT, Group.Identifier));
+                attributes = new HashSet<ReportedAttribute>(GetPODNeutralFileAttributes(POD_GROUP_DEFAULT, Group.Identifier));
             }
             else {
-                attribs = new HashSet<ReportedAttribute>();
-                HashSet<ReportedAttribute> PODAttribs = new HashSet<ReportedAttribute>();
+                attributes = new HashSet<ReportedAttribute>();
+                HashSet<ReportedAttribute> podAttributes = new HashSet<ReportedAttribute>();
                 foreach (ReportAttribute node in _selectedReport.Attributes) {
                     if (!string.IsNullOrEmpty(node.Context)) {
                         // These contexts are collected only so their attributes can be taken out
                         // of the report's own list further down. Nodes with a null or empty
                         // Context are skipped.
-                        PODAttribs.UnionWith(GetPODNeutralFileAttributes(POD_GROUP_DEFAULT, node.Context));
+                        podAttributes.UnionWith(GetPODNeutralFileAttributes(POD_GROUP_DEFAULT, node.Context));
                     }
                 }
                 // The cast assumes the AttributeName member is described by a
                 // StringStylePropertyDescriptor; a different descriptor type throws
                 // InvalidCastException here.
-                IEnumerable<ValidValue> dumpAttributes = ((StringStylePropertyDescriptor)_selectedReport.ReportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ATTRIBUTE_NAME)).ValidValues;
-                foreach (ValidValue items in dumpAttributes) {
+                IEnumerable<ValidValue> attributeNames = ((StringStylePropertyDescriptor)_selectedReport.ReportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ATTRIBUTE_NAME)).ValidValues;
+                foreach (ValidValue attributeName in attributeNames) {
                     // These entries get an empty context. ExceptWith below can only drop them if
                     // ReportedAttribute equality does not depend on context.
-                    attribs.Add(new ReportedAttribute(_styleModel, items.Value, string.Empty, _selectedReport.ReportDefinition));
+                    attributes.Add(new ReportedAttribute(_styleModel, attributeName.Value, string.Empty, _selectedReport.ReportDefinition));
                 }
                 // Because this is a set difference, a name listed both for the report and under a
                 // POD context is shown only once, and never as a plain entry.
-                attribs.ExceptWith(PODAttribs);
+                attributes.ExceptWith(podAttributes);
             }
-            return attribs;
+            return attributes;
         }
         
         /// <summary>
@@ -438,7 +438,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             // The context is upper-cased and trimmed to form the element name, so a context that
             // is not a valid XML name makes SelectNodes throw. That exception is caught and logged
             // by the caller.
-            XmlNodeList propertySets = systemPODXml.SelectNodes(XPATH_CONTEXT_PROPERTIES_1 + context.ToUpperInvariant().Trim() + XPATH_CONTEXT_PROPERTIES_2);
+            XmlNodeList propertySets = systemPODXml.SelectNodes(XPATH_CONTEXT_PROPERTIES_PREFIX + context.ToUpperInvariant().Trim() + XPATH_CONTEXT_PROPERTIES_SUFFIX);
             XmlNode att;
             foreach (XmlNode attributeSetEntry in propertySets) {
                 att = attributeSetEntry.Attributes.GetNamedItem(XML_ATT_VISIBLE);
@@ -568,7 +568,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
     /// A factory class that provides a means of creation for instances of ReportAttributesGep.
     /// </summary>
     [GenericOptionGroupEditProviderExport(Int32.MaxValue - 100)]
-    public class ReportAttributesGep : IGenericOptionGroupEditProvider, IOptionGroupEditProvider, IGenericEditProvider {
+    public class ReportAttributesGep : IGenericOptionGroupEditProvider {
         
         public ISearchData GetSearchData(IDisplayGroup group) {
             return null;
@@ -580,7 +580,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             return group.Displayables.Count == 1
                         && group.Displayables[0] is Report
                         && !int.TryParse(group.Identifier, out _)
-                        && !((Report)group.Displayables[0]).ReportDefinition.Name.Equals("NeutralReportFile", StringComparison.OrdinalIgnoreCase);
+                        && !((Report)group.Displayables[0]).ReportDefinition.Name.Equals(ReportDefinition.NeutralReportName, StringComparison.OrdinalIgnoreCase);
         }
         
         public System.Windows.FrameworkElement GetViewInstance(IDisplayGroup group) {

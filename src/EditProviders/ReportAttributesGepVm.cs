@@ -41,27 +41,27 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
             if (Group.Identifier.Length > 0)
             {
                 // Get only those value lists that apply to attributes within a given context.
-                var lists = _selectedReport.ReportDefinition.AttMapValidations
+                var validations = _selectedReport.ReportDefinition.AttMapValidations
                     .Where(x => x.Context.Equals(Group.Identifier, StringComparison.OrdinalIgnoreCase));
-                foreach (var list in lists)
+                foreach (var validation in validations)
                 {
                     // One column candidate is created per matching validation; duplicates in the
                     // validation list produce duplicate candidates.
-                    columns.Add(new ReportedAttribute(_styleModel, list.IsogenAttributeName, Group.Identifier,
+                    columns.Add(new ReportedAttribute(_styleModel, validation.IsogenAttributeName, Group.Identifier,
                         _selectedReport.ReportDefinition));
                 }
             }
             else
             {
                 // Include all value lists that apply to attributes in all contexts.
-                var lists = _selectedReport.ReportDefinition.AttMapValidations
+                var validations = _selectedReport.ReportDefinition.AttMapValidations
                     .Where(x => string.IsNullOrEmpty(x.Context) ||
                                 _selectedReport.Attributes.FirstOrDefault(
                                     y => y.Context.Equals(x.Context, StringComparison.OrdinalIgnoreCase)) == null);
 
-                foreach (var list in lists)
+                foreach (var validation in validations)
                 {
-                    columns.Add(new ReportedAttribute(_styleModel, list.IsogenAttributeName, Group.Identifier,
+                    columns.Add(new ReportedAttribute(_styleModel, validation.IsogenAttributeName, Group.Identifier,
                         _selectedReport.ReportDefinition));
                 }
             }
@@ -109,8 +109,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
             // Add returns the row index used below to fill in the new row's settings.
             var index = _selectedReport.ReportDefinition.ReportSettingsCollectionNode.Add();
 
-            _selectedReport.ReportDefinition.ReportSettingsCollectionNode[index][ReportAttributesGepVmBase.ATTRIBUTE_NAME] = reportedAttribute.Id;
-            _selectedReport.ReportDefinition.ReportSettingsCollectionNode[index][ReportAttributesGepVmBase.START] = start;
+            _selectedReport.ReportDefinition.ReportSettingsCollectionNode[index][ATTRIBUTE_NAME] = reportedAttribute.Id;
+            _selectedReport.ReportDefinition.ReportSettingsCollectionNode[index][START] = start;
             // New columns always start left-justified.
             _selectedReport.ReportDefinition.ReportSettingsCollectionNode[index][Justification] = Left;
 
@@ -138,11 +138,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
         /// <param name="reportedAttribute">The attribute to remove</param>
         protected override void RemoveAttribute(ReportedAttribute reportedAttribute)
         {
-            var removedNode = _selectedReport.ReportDefinition.RemoveColumn(reportedAttribute.Id);
+            var nodeToSelect = _selectedReport.ReportDefinition.RemoveColumn(reportedAttribute.Id);
             // Nothing is selected when no column matched the id.
-            if (removedNode != null)
+            if (nodeToSelect != null)
             {
-                SelectPreviousReportItem(removedNode);
+                SelectPreviousReportItem(nodeToSelect);
             }
         }
     }

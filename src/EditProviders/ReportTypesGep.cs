@@ -128,7 +128,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
             {
                 _group = value;
 
-                var list = new System.Collections.Generic.List<Report>();
+                var list = new List<Report>();
                 // Every displayable is cast to Report. This relies on Supports having rejected
                 // groups that contain anything else, or the cast throws.
                 foreach (var displayable in Group.Displayables)

@@ -36,7 +36,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders
         /// <summary>
         /// Never claims single options; this provider only handles groups.
         /// </summary>
-        public bool Supports(SharedComponents.Navigation.IDisplayable option)
+        public bool Supports(IDisplayable option)
         {
             return false;
         }
