@@ -7,7 +7,7 @@ using Microsoft.Practices.ServiceLocation;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 {
-    [ValueConversion(typeof(Models.StyleNode), typeof(ReportPreviewViewModel))]
+    [ValueConversion(typeof(Report), typeof(ReportPreviewViewModel))]
     class ReportToReportPreviewViewModelConverter : MarkupExtension, IValueConverter
     {
         public ReportToReportPreviewViewModelConverter()

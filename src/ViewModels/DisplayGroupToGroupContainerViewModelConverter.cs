@@ -23,7 +23,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
     /// unwraps it again.
     /// </summary>
     [ValueConversion(typeof(IDisplayGroup), typeof(GroupContainerViewModel))]
-    class DisplayGroupToGroupContainerViewModel : IValueConverter
+    class DisplayGroupToGroupContainerViewModelConverter : IValueConverter
     {
         /// <summary>
         /// Converts a value.
@@ -70,7 +70,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
     /// NonShared, so every resolve builds a new instance with its own style-change subscription.
     /// </summary>
     [Export]
-    [PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     class GroupContainerViewModel : BindableBase
     {
         private IDisplayGroup _group;
