@@ -21,7 +21,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 												typeof(CenterAlignPopupBehaviour),
 						new PropertyMetadata(OnPlacementTargetChanged));
 
-		[System.Windows.AttachedPropertyBrowsableForType(typeof(Popup))]
+		[AttachedPropertyBrowsableForType(typeof(Popup))]
 		public static UIElement GetPlacementTarget(Popup popup)
 		{
 			return popup.GetValue(PlacementTargetProperty) as UIElement;
@@ -57,7 +57,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 		/// </summary>
 		private static void OnLayoutUpdated(Popup popup, object sender, System.EventArgs e)
 		{
-			var popupContent = System.Windows.LogicalTreeHelper.GetChildren(popup)
+			var popupContent = LogicalTreeHelper.GetChildren(popup)
 										.OfType<FrameworkElement>().FirstOrDefault();
 
 			var targetControl = GetPlacementTarget(popup) as FrameworkElement;

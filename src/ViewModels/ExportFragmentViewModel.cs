@@ -60,13 +60,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels {
 					return null;
 				}
 				set {
-					const bool yes = true;
-
 					//Want the default constructor to provide the false value
 					if (Owner == null || Owner._selectedDisplayables == null)
 						return;
 
-                    if (value == yes)
+                    if (value == true)
                     {
                         Owner._selectedDisplayables.UnionWith(Displayables);
                     }
@@ -150,13 +148,13 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels {
             {
                 Stack<dynamic> ancestors = new Stack<dynamic>();
 
-                dynamic object1 = d;
+                dynamic node = d;
                 // Climbing stops at a Category or at the top; the Category itself is pushed as the
                 // outermost ancestor but its own parent is not.
-                while (object1.Parent != null && object1.GetType() != typeof(Category))
+                while (node.Parent != null && node.GetType() != typeof(Category))
                 {
-                    ancestors.Push(object1.Parent);
-                    object1 = object1.Parent;
+                    ancestors.Push(node.Parent);
+                    node = node.Parent;
                 }
 
                 ObservableCollection<ExportItem> parentExportItems = ExportRootItems;

@@ -104,7 +104,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 
             this.ToggleMessageInformation = new DelegateCommand(
                 () => { this.DoToggleMessageInformation(); },
-                () => { return (this.CurrentMessage != null) ? this.CurrentMessage.HasInformation : false; });
+                () => { return this.CurrentMessage != null && this.CurrentMessage.HasInformation; });
 
             this.UpdateDisplay();
         }

@@ -187,7 +187,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                             }
                         }
                         // With no positions checked, the switch number alone decides the match.
-                        match &= noChecks ? true : anyMatch;
+                        match &= noChecks || anyMatch;
                     }
                 }
             }

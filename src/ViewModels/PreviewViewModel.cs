@@ -42,16 +42,16 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             : base(currentStyleService, sampleDataService, navigationHierarchyService, navigationStateService, messageReporterService)
         {            
             // Listen to the changed of the current style if the other style selected then change the display color table
-            _currentStyleService.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_currentStyleService_PropertyChanged);
+            _currentStyleService.PropertyChanged += _currentStyleService_PropertyChanged;
 
             _outputFmtProp = _currentStyleService.Current.GetStyleProperty("Drawing.Controls.OutputFormat");
             _outputFmtProp.PropertyChanged += _outputFmtProp_PropertyChanged;
 
             _templateFileProp = _currentStyleService.Current.GetStyleProperty("DrawingFrame.TemplateFile");
-            _templateFileProp.PropertyChanged += (_templateFileProp_PropertyChanged);
+            _templateFileProp.PropertyChanged += _templateFileProp_PropertyChanged;
 
             _autoCadUnits = _currentStyleService.Current.GetStyleProperty("DrawingFrame.DXFUnits");
-            _autoCadUnits.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_autoCadUnits_PropertyChanged);
+            _autoCadUnits.PropertyChanged += _autoCadUnits_PropertyChanged;
 
             NextSheetCommand = new DelegateCommand(OnExecuteNextSheetCommand);
             PreviousSheetCommand = new DelegateCommand(OnExecutePreviousSheetCommand);
@@ -95,11 +95,11 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 
                 //   the new style's output format decides the color table
                 this._outputFmtProp = _currentStyleService.Current.GetStyleProperty("Drawing.Controls.OutputFormat");
-                this._outputFmtProp.PropertyChanged += (_outputFmtProp_PropertyChanged);
+                this._outputFmtProp.PropertyChanged += _outputFmtProp_PropertyChanged;
                 this.OnPropertyChanged(() => ColourTable);
 
                 this._templateFileProp = _currentStyleService.Current.GetStyleProperty("DrawingFrame.TemplateFile");
-                this._templateFileProp.PropertyChanged += (_templateFileProp_PropertyChanged);
+                this._templateFileProp.PropertyChanged += _templateFileProp_PropertyChanged;
                 this.OnPropertyChanged(() => BackingSheet);
 
                 this._autoCadUnits = _currentStyleService.Current.GetStyleProperty("DrawingFrame.DXFUnits");
@@ -266,7 +266,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                 // With no active sheet the index is -1. IsNextSheet is then true unless the list
                 // is empty (last index -1), and IsPreviousSheet is false, as for the first sheet.
                 int activeSheetIndex = Sheets.IndexOf(ActiveSheet);
-                IsNextSheet = lastSheetIndex == activeSheetIndex ? false : true;
+                IsNextSheet = lastSheetIndex != activeSheetIndex;
                 IsPreviousSheet = activeSheetIndex > 0;
                 OnPropertyChanged(() => ActiveSheet);
             }

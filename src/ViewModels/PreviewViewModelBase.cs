@@ -44,7 +44,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             _messageReporterService = messageReporterService;
 
             RefreshPreviewCommand = new DelegateCommand(RefreshPreview, () => IsNotBusy);
-            EnableEvents = new DelegateCommand<Nullable<Boolean>>(OnEnableEvents);
+            EnableEvents = new DelegateCommand<bool?>(OnEnableEvents);
             _dispatcherTimer.Interval = new TimeSpan(0, 0, 1);
             _dispatcherTimer.Tick += new EventHandler(_dispatcherTimer_Tick);
             // Starting here makes the first preview run about one second after construction, with
@@ -58,12 +58,12 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
 
         public ICommand EnableEvents { get; private set; }
 
-        public void OnEnableEvents(Nullable<Boolean> enable)
+        public void OnEnableEvents(bool? enable)
         {
             // A null argument throws on this cast. Each true call adds another pair of
             // subscriptions to whatever style is current at that moment, so calls should alternate
             // true and false on the same style.
-            if ((Boolean)enable)
+            if ((bool)enable)
             {
                 _currentStyleService.Current.StylePropertyChanged += OnStyleChanged;
                 _currentStyleService.Current.StyleCollectionChanged += OnStyleChanged;
@@ -214,10 +214,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             // The style is read dynamically, so a missing Drawing, Controls or Units member fails
             // only at run time. Any units value not ending in "Inch Bores" selects the metric
             // sample.
-            string boreunits = ((dynamic)_currentStyleService.Current).Drawing.Controls.Units;
+            string boreUnits = ((dynamic)_currentStyleService.Current).Drawing.Controls.Units;
             // Only the first file of each list is used; an empty list throws here.
-            string samplefilename = boreunits.EndsWith("Inch Bores") ? SampleDataService.ImperialBoreSampleFiles[0] : SampleDataService.MetricBoreSampleFiles[0];
-            return samplefilename;
+            return boreUnits.EndsWith("Inch Bores") ? SampleDataService.ImperialBoreSampleFiles[0] : SampleDataService.MetricBoreSampleFiles[0];
         }
 
         #endregion Methods
@@ -282,8 +281,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
         {
             // Only Component instances can be navigated; anything else, including null, is ignored
             // by Navigate.
-            Component comp = podObject as Component;
-            return !(comp == null);
+            return podObject is Component;
         }
 
         public void Navigate()

@@ -24,7 +24,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
         private ObservableCollection<Report> _enabledReports = new ObservableCollection<Report>();
         private readonly IServiceLocator _serviceLocator;
         public ICommand EnableEvents { get; private set; }
-        private Report _lastDeletedReport;
+        private Report _lastDisabledReport;
 
         /// <summary>
         /// Constructs the view model.
@@ -127,8 +127,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                     _enabledReports.Add(report);
                     // Re-enabling the report that was selected when it was disabled puts the
                     // selection back on it.
-                    if (report.Equals(_lastDeletedReport))
-                        SelectedReport = _lastDeletedReport;
+                    if (report.Equals(_lastDisabledReport))
+                        SelectedReport = _lastDisabledReport;
 
                     // Going from no enabled reports to one restarts the preview; dropping to zero
                     // stops it below.
@@ -142,9 +142,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
                 {
                     // Only the last disabled report is remembered, and only if it was the selected
                     // one.
-                    _lastDeletedReport = null;
+                    _lastDisabledReport = null;
                     if (report.Equals(SelectedReport))
-                        _lastDeletedReport = report;
+                        _lastDisabledReport = report;
                     _enabledReports.Remove(report);
                     if (_enabledReports.Count == 0)
                     {

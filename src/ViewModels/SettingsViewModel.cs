@@ -75,7 +75,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             var unitsService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<SharedComponents.IUnitsService>();
             // The "du" units decide the tool's length units: "in" gives inches, any other value
             // gives millimetres.
-            drawingSetup.LengthUnits = unitsService.GetUnits("du") == "in" ?
+            drawingSetup.LengthUnits = unitsService.GetUnits(SharedComponents.UnitsService.DrawingUnitsType) == SharedComponents.UnitsService.Inches ?
                 DrawingSetupTool.DrawingUnits.Inches :
                 DrawingSetupTool.DrawingUnits.Millimeters;
 
@@ -89,22 +89,22 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.ViewModels
             WrapPMStyle(out liveStyle, _styleModel.ProjectManagerStyle);
             drawingSetup.Style = liveStyle;
 
-            System.Windows.Input.Cursor oc = System.Windows.Input.Mouse.OverrideCursor;
+            Cursor previousCursor = Mouse.OverrideCursor;
             // A wait cursor is shown while the tool runs, and the previous cursor is restored once
             // Execute returns.
-            System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
+            Mouse.OverrideCursor = Cursors.Wait;
             drawingSetup.Execute();
-            System.Windows.Input.Mouse.OverrideCursor = oc;
+            Mouse.OverrideCursor = previousCursor;
         }
 
         private static void WrapPMStyle(out AliasProjectManager.Style comStyle, Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling.Style netStyle)
         {
-            var projmanager = new AliasProjectManager.ProjectManagerClass() as AliasProjectManager.ProjectManager;
+            var projectManager = new AliasProjectManager.ProjectManagerClass() as AliasProjectManager.ProjectManager;
 
             // The handle is passed to the COM side as a 32-bit integer so it can reach the managed
             // style object; it is not freed here.
             var netStyleHandle = System.Runtime.InteropServices.GCHandle.Alloc(netStyle);
-            comStyle = projmanager.GetStyleFromManagedObject(System.Runtime.InteropServices.GCHandle.ToIntPtr(netStyleHandle).ToInt32());
+            comStyle = projectManager.GetStyleFromManagedObject(System.Runtime.InteropServices.GCHandle.ToIntPtr(netStyleHandle).ToInt32());
         }
 
         public bool CanSave
