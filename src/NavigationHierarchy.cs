@@ -52,7 +52,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
         }
 
         /// <summary>
-        /// Attempts to apply custmization to the document.
+        /// Attempts to apply customization to the document.
         /// </summary>
         /// <param name="doc"></param>
         /// <param name="customizationFile"></param>
@@ -179,7 +179,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             }
         }
 
-        #region Required implementation for IDisplayable interface.
+        #region Required implementation for INavigationHierarchy interface.
 
         /// <summary>
         /// Populates the given collection with the elements that match the 

@@ -177,7 +177,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
                 {
                     // Changing categories can potentially result in _selectedGroup changing back to 
                     // 1st group in category. In change _selectedGroup back to report group from the 1st group, 
-                    // _setlectedReport should be set accordingly to the first report. 
+                    // _selectedReport should be set accordingly to the first report. 
                     if (_selectedReport != reports.Reports[0])
                     {
                         _selectedReport = reports.Reports[0];
