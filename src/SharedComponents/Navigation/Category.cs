@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models;
@@ -120,7 +121,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
             if (a == null)
                 return 0;
             int value;
-            if (!int.TryParse(a.Value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value))
+            if (!int.TryParse(a.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
                 throw new FormatException(string.Format("{0}: attribute {1} is not a number: {2}", element.Name, attribute, a.Value));
             return value;
         }

@@ -46,7 +46,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.SharedComponents.Navigation
             if (displayName.Length == 0)
                 displayName = property == null ? id : property.Descriptor.DisplayName;
             // An option may also name a table (collection) or a section of the style.
-            object item = (object)property ?? (object)model.GetStyleCollection(id) ?? model.GetStyleNode(id);
+            object item = property ?? (object)model.GetStyleCollection(id) ?? model.GetStyleNode(id);
             return new Option(id, displayName, item, parent);
         }
 

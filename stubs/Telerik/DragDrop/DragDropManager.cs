@@ -24,7 +24,7 @@ namespace Telerik.Windows.DragDrop
             "DragInitialize", RoutingStrategy.Bubble, typeof(DragInitializeEventHandler), typeof(DragDropManager));
 
         public static readonly DependencyProperty AllowCapturedDragProperty = DependencyProperty.RegisterAttached(
-            "AllowCapturedDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDragChanged));
+            "AllowCapturedDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowCapturedDragChanged));
 
         /// <summary>The Telerik-style handlers added to each element, with the WPF handlers that call them.</summary>
         private static readonly ConditionalWeakTable<DependencyObject, List<KeyValuePair<Delegate, Delegate>>> Wrappers =
@@ -166,7 +166,7 @@ namespace Telerik.Windows.DragDrop
             removeWpfHandler(target, (TWpfHandler)wpfHandler);
         }
 
-        private static void OnAllowDragChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnAllowCapturedDragChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             UIElement element = d as UIElement;
             if (element == null)

@@ -20,16 +20,16 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
         {
             _reportDefinition = reportDefinition;
             Groups = new ReadOnlyObservableCollection<ReportColumnGroup>(_groups);
-            StylePropertyDescriptor group = reportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ReportDefinition.GroupMember);
-            if (group != null)
+            StylePropertyDescriptor groupDescriptor = reportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ReportDefinition.GroupMember);
+            if (groupDescriptor != null)
             {
-                AddGroups(group.ValidValues.Select(v => v.Value));
+                AddGroups(groupDescriptor.ValidValues.Select(v => v.Value));
             }
 
             Refresh();
             if (_groups.Count == 0)
             {
-                AddGroups(new[] { group == null ? string.Empty : Convert.ToString(group.DefaultValue) });
+                AddGroups(new[] { groupDescriptor == null ? string.Empty : Convert.ToString(groupDescriptor.DefaultValue) });
             }
 
             _selectedGroup = _groups[0];

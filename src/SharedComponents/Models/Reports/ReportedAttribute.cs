@@ -19,8 +19,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Models
             ReportDefinition = reportDefinition;
 
             // The display name is the one the report's AttributeName values give the attribute.
-            StylePropertyDescriptor names = reportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ReportDefinition.AttributeNameMember);
-            ValidValue value = names == null ? null : names.ValidValues.FirstOrDefault(
+            StylePropertyDescriptor attributeNameDescriptor = reportDefinition.ReportSettingsCollectionNode.GetMemberPropertyDescriptor(ReportDefinition.AttributeNameMember);
+            ValidValue value = attributeNameDescriptor == null ? null : attributeNameDescriptor.ValidValues.FirstOrDefault(
                 v => string.Equals(v.Value, attributeName, StringComparison.OrdinalIgnoreCase) || string.Equals(v.Value, Id, StringComparison.OrdinalIgnoreCase));
             DisplayName = value == null || string.IsNullOrEmpty(value.DisplayName) ? attributeName : value.DisplayName;
         }
