@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
-    /// <summary>Column layout rules of a report that the reports job's view models do not reach here.</summary>
+    /// <summary>Column layout rules of a report that the reports' view models do not reach here.</summary>
     public class ReportsModelTests
     {
         private static string[] Layout(ReportDefinition report)

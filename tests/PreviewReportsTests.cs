@@ -24,7 +24,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
     /// <summary>The sample run behind the previews; the reports' options and preview (view models only).</summary>
     [Collection("ServiceLocator")]
-    public class PreviewReportsJobTests : IDisposable
+    public class PreviewReportsTests : IDisposable
     {
         private readonly CurrentStyleService _styles = new CurrentStyleService();
         private readonly NavigationState _navigation = new NavigationState();
@@ -33,7 +33,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
         private readonly ReportPreviewViewModel _preview;
         private readonly ReportGroup _reports;
 
-        public PreviewReportsJobTests()
+        public PreviewReportsTests()
         {
             _styles.Current = SampleStyleFiles.Model();
             _reports = SampleStyleFiles.Hierarchy(_styles.Current).SelectMany(c => c.Children).OfType<ReportGroup>().Single();

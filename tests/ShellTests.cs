@@ -19,11 +19,11 @@ using Style = Pelrenor.PersonalISOGEN.ProjectManagerNet.StyleHandling.Style;
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
     /// <summary>
-    /// The main window's jobs that run without a window, on the container the start composes:
+    /// What the main window does without a window, on the container the start composes:
     /// the options dialog, the migrated-style notice, the message ribbon and the about box years.
     /// </summary>
     [Collection("ServiceLocator")]
-    public class ShellJobTests : IDisposable
+    public class ShellTests : IDisposable
     {
         private readonly RibbonRegion _regions = new RibbonRegion();
         private Bootstrapper _bootstrapper;

@@ -9,7 +9,7 @@ using Xunit;
 namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Tests
 {
     /// <summary>Import of a style into the running model.</summary>
-    public class StyleJobTests
+    public class StyleImportTests
     {
         [Fact]
         public void ImportedStyleSettingsReachTheRunningModelAndItsViews()
