@@ -141,11 +141,8 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel
             /// <returns>Executing assembly directory name</returns>
             private static String GetExecutingDirectoryName()
             {
-                var executingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-               
                 // return installed project directory
-                  return executingDirectory;
-              
+                return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             }
         }
     }

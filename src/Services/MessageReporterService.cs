@@ -18,7 +18,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
     internal class MessageReporterService : ILoggerFacade, IMessageReporterService
     {
         private readonly string _logPath;
-        private readonly ObservableCollection<IMessage> _errors;
+        private readonly ObservableCollection<IMessage> _messages;
 
         /// <summary>
         /// Gets the log level.  This controls which messages are written to the log file.
@@ -37,7 +37,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
         {
             _logPath = logPath;
             LogLevel = logLevel;
-            _errors = new ObservableCollection<IMessage>();
+            _messages = new ObservableCollection<IMessage>();
 
             // Opening with append set to false truncates any log left by an earlier run, so each
             // run's log starts empty with this line.
@@ -85,7 +85,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
 
             // Every reported message reaches the collection and the ribbon, whether or not it was
             // written to the log.
-            _errors.Add(message);
+            _messages.Add(message);
             // Display the message ribbon if we can
             DisplayMessageRibbon();
         }
@@ -100,7 +100,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
         {
             get
             {
-                return _errors;
+                return _messages;
             }
         }
 
@@ -112,9 +112,9 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
         {
             // The ribbon is hidden only once the last message is gone; removing a message that is
             // not in the collection still runs the count check.
-            _errors.Remove(message);
+            _messages.Remove(message);
             // Hide the message ribbon if we can
-            if (_errors.Count == 0)
+            if (_messages.Count == 0)
             {
                 HideMessageRibbon();
             }
@@ -125,7 +125,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
         /// </summary>
         public void ClearMessages()
         {
-            _errors.Clear();
+            _messages.Clear();
             // Hide the message ribbon if we can
             HideMessageRibbon();
         }
@@ -151,7 +151,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.Services
                 // and Info calls go to the file at most.
                 if (ShouldReportLogMessage(category, priority))
                 {
-                    _errors.Add(new SimpleMessage(GetErrorLevel(category, priority), message));
+                    _messages.Add(new SimpleMessage(GetErrorLevel(category, priority), message));
                     // Display the message ribbon if we can
                     DisplayMessageRibbon();
                 }
