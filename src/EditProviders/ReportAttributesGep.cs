@@ -38,7 +38,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             return group.Displayables.Count == 1
                         && group.Displayables[0] is Report
                         && !int.TryParse(group.Identifier, out _)
-                        && ((Report)group.Displayables[0]).ReportDefinition.Name.Equals(ReportDefinition.NeutralReportName, StringComparison.OrdinalIgnoreCase);
+                        && ((Report)group.Displayables[0]).ReportDefinition.IsNeutralReport;
         }
         
         public System.Windows.FrameworkElement GetViewInstance(IDisplayGroup group) {
@@ -580,7 +580,7 @@ namespace Pelrenor.PersonalISOGEN.ISOGENControlPanel.EditProviders {
             return group.Displayables.Count == 1
                         && group.Displayables[0] is Report
                         && !int.TryParse(group.Identifier, out _)
-                        && !((Report)group.Displayables[0]).ReportDefinition.Name.Equals(ReportDefinition.NeutralReportName, StringComparison.OrdinalIgnoreCase);
+                        && !((Report)group.Displayables[0]).ReportDefinition.IsNeutralReport;
         }
         
         public System.Windows.FrameworkElement GetViewInstance(IDisplayGroup group) {
